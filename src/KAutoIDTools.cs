@@ -125,7 +125,7 @@ WHERE
                 // Dameng uses to_number in place of convert(bigint, ...).
                 sSQL = @"update {0} set {1}=(select   max(to_number({1}))+1 from {0} ) where SAutoID='{2}' ";
             }
-            sSQL = string.Format(sSQL, TB_Name, ColumnName);
+            sSQL = string.Format(sSQL, TB_Name, ColumnName, sAutoID.Replace("'", "''"));
             IDbTools dbtools = UsGetDBTools();
             string max = "";
             max = dbtools.ExecuteSQLScalar(sSQL);
@@ -134,8 +134,8 @@ WHERE
                        + 1).ToString();
             else
                 return;
-            sSQL = @"UPDATE {0} SET {1} = '{0}' WHERE SAutoID='{2}' ";
-            sSQL = string.Format(sSQL, max, sAutoID.Replace("'", "''"));
+            sSQL = @"UPDATE {0} SET {1} = '{3}' WHERE SAutoID='{2}' ";
+            sSQL = string.Format(sSQL, TB_Name, ColumnName, sAutoID.Replace("'", "''"), max);
             dbtools.ExecuteSQL(sSQL);
         }
     }

@@ -215,7 +215,7 @@ namespace Us.Core.FrameWork.ElmeLin
 		/// <param name="context">请求上下文</param>
 		/// <param name="uinfo">登录凭证信息</param>
 		/// <param name="isLoginOK">是否已登录</param>
-		public static void UserNoPower(ActionExecutingContext context, UsTokenUserInfo uinfo, AttrType attrtype, bool isLoginOK)
+		public static void UserNoPower(ActionExecutingContext context, UsTokenUserInfo uinfo, AttrType attrtype, bool isLoginOK = false)
 		{
 			//没有登录
 			APIResult apiResult = new APIResult();

@@ -49,8 +49,7 @@ namespace Us.Core.FrameWork.ElmeLin
 
             if (isH5 == true)
             {
-                // This template uses {4}, but string.Format below passes only four arguments
-                // (indexes 0 to 3).
+                // {4} is the link here; in the desktop template it is the icon.
                 sTemp1 = "<a class=\"submit ah button-C-F mt-10\" href=\"{4}?pcode={1}&icon={2}&scname={3}\"><svg class=\"kialogo\">{0}</svg><span class=\"fmtxt20\">{3}登录</span></a>";
             }
 
@@ -68,7 +67,7 @@ namespace Us.Core.FrameWork.ElmeLin
                     urlTemp += "&_goToURL=" + UsURLTools.UsURLEncode(_UrlGotoPara);
                 }
 
-                string s2eash = string.Format(sTemp1, urlTemp, item.scshort, item.usicon, item.scname);
+                string s2eash = string.Format(sTemp1, urlTemp, item.scshort, item.usicon, item.scname, isH5 ? urlTemp : item.usicon);
 
                 list6.Add(s2eash);
             }

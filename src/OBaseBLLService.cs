@@ -34,6 +34,9 @@ namespace Us.Core.FrameWork.ElmeLin
         public KSqlSugarClient res_KDB = null;
 
         public KU_Us_Opr_Para del_entity = new KU_Us_Opr_Para();
+        public string sEx007d = "iID"; // SkySortInit 的默认排序字段，同 KSS_Basic_Tools 的 iID
+        public string sSv1746d = "desc"; // SkySortInit 的默认排序方向，同 KSS_Basic_Tools 的 desc
+        public string sEx008d = "RowNumber"; // UsRemove 从列表结果 pPage.dt 去掉的分页行号列
 
         public OBaseBLLService()
         {

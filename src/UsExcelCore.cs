@@ -89,7 +89,7 @@ namespace Us.Core.FrameWork.ElmeLin
                 sheet = hssfworkbook.CreateSheet(uExcel.sSheet);
             }
 
-            int iFontSize = nExport.fontsize;
+            int iFontSize = nExport != null ? nExport.fontsize : 10;
 
 
             ICellStyle cellStyle, cellStyled, cellStyleD, cellStyledate, cellstyledatetime;
@@ -148,7 +148,7 @@ namespace Us.Core.FrameWork.ElmeLin
             }
 
 
-            Dictionary<int, Us_N_Export_Item> dDateColumn = UsExcelCheckColumnGet(nExport);
+            Dictionary<int, Us_N_Export_Item> dDateColumn = nExport != null ? UsExcelCheckColumnGet(nExport) : new Dictionary<int, Us_N_Export_Item>();
 
 
             ICellStyle titleStyleC;
@@ -629,7 +629,7 @@ namespace Us.Core.FrameWork.ElmeLin
                     {
                         // This joins the lookup sheet name with a column range on that sheet. The
                         // range holds this item's values, which were written just above.
-                        string refersToFormula = nExport.sheetname + UsGetAray(i, temp.count);
+                        string refersToFormula = nExport.sheetname + "!" + UsGetAray(i, temp.count);
                         IName range = hssfworkbook.CreateName();
                         range.RefersToFormula = refersToFormula;
                         // The name must be unique in the workbook. The item index i keeps names
@@ -695,7 +695,7 @@ namespace Us.Core.FrameWork.ElmeLin
                         case Us_N_Export_CKType.Int:
                             // The bounds are the full Int32 range, so any whole number that fits
                             // an int passes.
-                            constraint = helper.CreateIntegerConstraint(0, (-2147483648).ToString(), 2147483647.ToString());
+                            constraint = helper.CreateintConstraint(0, (-2147483648).ToString(), 2147483647.ToString());
                             eInfo.info = KRF_Tools.OBasic_InvalidIntegerFormat;
                             eInfo.promptinfo = KRF_Tools.OBasic_IntegerFormat;
                             break;

@@ -170,14 +170,20 @@ namespace SqlSugar
             return Ado.ExecuteCommand(sql, pars);
         }
 
-        /// <summary>Updates the row whose key column (SugarColumn IsPrimaryKey) matches the entity's.</summary>
-        public int Updateable<T>(T entity) where T : class
+        /// <summary>
+        /// Updates the row whose key column (SugarColumn IsPrimaryKey) matches the entity's; with
+        /// ignoreAllNullColumns, columns whose value is null keep what they hold.
+        /// </summary>
+        public int Updateable<T>(T entity, bool ignoreAllNullColumns = false) where T : class
         {
             EntityInfo info = EntityMapper.Map(this, typeof(T));
             EntityColumnInfo key = info.Columns.FirstOrDefault(c => c.IsPrimarykey)
                 ?? throw new InvalidOperationException(typeof(T).Name + " has no primary key column");
-            var cols = info.Columns.Where(c => !c.IsIgnore && !c.IsPrimarykey).ToList();
-            var pars = cols.Select((c, i) => new SugarParameter("p" + i, ColumnValue(c, entity))).ToList();
+            var values = info.Columns.Where(c => !c.IsIgnore && !c.IsPrimarykey)
+                .Select(c => new { c, v = ColumnValue(c, entity) })
+                .Where(x => !ignoreAllNullColumns || x.v != null).ToList();
+            var cols = values.Select(x => x.c).ToList();
+            var pars = values.Select((x, i) => new SugarParameter("p" + i, x.v)).ToList();
             pars.Add(new SugarParameter("pkey", key.PropertyInfo.GetValue(entity)));
             string sql = "UPDATE " + info.DbTableName + " SET "
                 + string.Join(",", cols.Select((c, i) => c.DbColumnName + "=@p" + i))

@@ -1,0 +1,28 @@
+using Us.Core.Entity;
+
+namespace Us.Core.FrameWork.Utils
+{
+    /// <summary>
+    /// 错误提示类型的文字
+    /// </summary>
+    public class UsKShowErrorTypeTools
+    {
+        /// <summary>
+        /// 取错误类型的提示文字
+        /// </summary>
+        public static string GetErrorMsg(UsKShowErrorType t)
+        {
+            switch (t)
+            {
+                case UsKShowErrorType.Login:
+                    return "请先登录";
+                case UsKShowErrorType.NotAdministrator:
+                    return "需要系统管理员权限";
+                case UsKShowErrorType._403:
+                    return "无权限访问该页面";
+                default:
+                    return "没有该功能的权限";
+            }
+        }
+    }
+}

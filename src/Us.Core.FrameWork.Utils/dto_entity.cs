@@ -1,0 +1,44 @@
+namespace Us.Core.FrameWork.Utils
+{
+    /// <summary>
+    /// 按实体删除的参数（OBaseBLLService.DeleteByEntity_V5）
+    /// </summary>
+    public class dto_entity_delete
+    {
+        /// <summary>
+        /// 实体对象，类名即表名
+        /// </summary>
+        public object entity { get; set; }
+        /// <summary>
+        /// ID 列表（逗号分隔），或 key 不是主键名时的条件
+        /// </summary>
+        public string id { get; set; }
+        /// <summary>
+        /// "1" 删除，其他只检查是否存在
+        /// </summary>
+        public string isdel { get; set; }
+        /// <summary>
+        /// 主键字段名
+        /// </summary>
+        public string key { get; set; }
+    }
+
+    /// <summary>
+    /// 按实体导入的参数
+    /// </summary>
+    public class dto_entity_import
+    {
+        /// <summary>
+        /// 实体对象，类名即表名
+        /// </summary>
+        public object entity { get; set; }
+        /// <summary>
+        /// 导入的 Excel 文件（虚拟路径）
+        /// </summary>
+        public string path { get; set; }
+        /// <summary>
+        /// 工作表名
+        /// </summary>
+        public string sheet { get; set; } = "Sheet1";
+    }
+}
