@@ -45,12 +45,11 @@ namespace Us.Core.FrameWork.ElmeLin
             apiResult.data = List;
 
             //构造
-            string sTemp1 = "<a class=\"btn {0} btn-default btn-block \"  onclick=\"linkGo('{0}', '{1}', '{2}', '{3}');return false\"  href=\"{0}\"><svg class=\"kialogo\">{4}</svg> {3} 登录 </a>";
+            string sTemp1 = "<a class=\"btn {0} btn-default btn-block \"  onclick=\"linkGo('{0}', '{1}', '{2}', '{3}');return false\"  href=\"{0}\"><svg class=\"kialogo\">{2}</svg> {3} 登录 </a>";
 
             if (isH5 == true)
             {
-                // {4} is the link here; in the desktop template it is the icon.
-                sTemp1 = "<a class=\"submit ah button-C-F mt-10\" href=\"{4}?pcode={1}&icon={2}&scname={3}\"><svg class=\"kialogo\">{0}</svg><span class=\"fmtxt20\">{3}登录</span></a>";
+                sTemp1 = "<a class=\"submit ah button-C-F mt-10\" href=\"{0}?pcode={1}&icon={2}&scname={3}\"><svg class=\"kialogo\">{2}</svg><span class=\"fmtxt20\">{3}登录</span></a>";
             }
 
             List<string> list6 = new List<string>();
@@ -67,7 +66,7 @@ namespace Us.Core.FrameWork.ElmeLin
                     urlTemp += "&_goToURL=" + UsURLTools.UsURLEncode(_UrlGotoPara);
                 }
 
-                string s2eash = string.Format(sTemp1, urlTemp, item.scshort, item.usicon, item.scname, isH5 ? urlTemp : item.usicon);
+                string s2eash = string.Format(sTemp1, urlTemp, item.scshort, item.usicon, item.scname);
 
                 list6.Add(s2eash);
             }

@@ -298,7 +298,7 @@ namespace Us.Core.FrameWork.ElmeLin
                 sToken = sUserID + "uuu" + sToken;
             }
 
-            return sToken;
+            return sToken.ToLower();
         }
         /// <summary>
         /// 兼容旧函数，后续弃用

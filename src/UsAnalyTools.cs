@@ -214,7 +214,7 @@ namespace Us.Core.FrameWork.ElmeLin
                         {
                             nkey = "24:00:00";
                         }
-                        string ssql = "HHmmss>='" + d.ToString(Us_Dashboard_Setting.HHmmss) + "' and HHmmss<'" + nkey + "' and keyvalue='" + info.k + "'";
+                        string ssql = "HHmmss>='" + (xkey == "24:00" ? "24:00:00" : d.ToString(Us_Dashboard_Setting.HHmmss)) + "' and HHmmss<'" + nkey + "' and keyvalue='" + info.k + "'";
                         DataRow[] rows = dtDetail.Select(ssql);
                         listgroup[i].add.Add(UsAnaly_Dashboard_GetCount(rows, config));
                     }

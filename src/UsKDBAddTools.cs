@@ -22,7 +22,7 @@ namespace Us.Core.FrameWork.ElmeLin
             if (!string.IsNullOrEmpty(sSearch))
             {
                 sSearch = sSearch.Trim().Substring(2);
-                sSearchSQL = "　　AND " + sSearch + " \r\n";
+                sSearchSQL = "  AND " + sSearch + " \r\n";
             }
             return sSearchSQL;
         }

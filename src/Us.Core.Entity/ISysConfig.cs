@@ -12,7 +12,7 @@ namespace Us.Core.Entity
         T GetConfig<T>(string sKey);
 
         /// <summary>
-        /// 读取配置的原文；没有配置时返回 null
+        /// 读取配置的原文；没有配置时返回 null 或空串（按所用的数据库读取方式）
         /// </summary>
         string GetConfigString(string sKey);
 

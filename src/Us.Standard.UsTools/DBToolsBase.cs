@@ -160,7 +160,7 @@ namespace Us.Standard.UsTools
             string sSQL = "";
             try
             {
-                string sTable = entity.GetType().Name.ToLower();
+                string sTable = entity.GetType().Name;
                 using (DbConnection conn = OpenConnection())
                 {
                     Dictionary<string, DbColumn> columns = ReadColumns(conn, sTable);
@@ -202,7 +202,7 @@ namespace Us.Standard.UsTools
             string sSQL = "";
             try
             {
-                string sTable = entity.GetType().Name.ToLower();
+                string sTable = entity.GetType().Name;
                 List<EntityMember> members = EntityMember.Of(entity.GetType());
                 EntityMember key = members.FirstOrDefault(m => string.Equals(m.Name, sKeyName, StringComparison.OrdinalIgnoreCase));
                 object keyValue = key?.GetValue(entity);

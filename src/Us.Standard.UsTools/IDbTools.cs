@@ -28,7 +28,7 @@ namespace Us.Standard.UsTools
         /// <summary>执行存储过程；Output/InputOutput 参数的值写回 DBExecPara.ODBValue，失败时写 errormsg</summary>
         int ExecuteProc(ref DBExecProcSet dbset);
 
-        /// <summary>把实体插入到以其类名（小写）为名的表：写入表中存在且值不为 null 的属性</summary>
+        /// <summary>把实体插入到以其类名为名的表：写入表中存在且值不为 null 的属性</summary>
         int AddByEntity(object entity);
 
         /// <summary>按主键 iID 更新实体：写入表中存在且值不为 null 的其他属性</summary>

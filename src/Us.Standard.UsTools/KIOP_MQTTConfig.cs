@@ -8,11 +8,11 @@ namespace Us.Standard.UsTools
         /// <summary>
         /// 服务端（本进程）使用的连接
         /// </summary>
-        public MQTTConfigItem IBase { get; set; }
+        public MQTTConfigItem IBase { get; set; } = new MQTTConfigItem();
 
         /// <summary>
         /// 浏览器端使用的连接
         /// </summary>
-        public MQTTConfigItem Web { get; set; }
+        public MQTTConfigItem Web { get; set; } = new MQTTConfigItem();
     }
 }
