@@ -29,8 +29,7 @@ namespace Us.Core.FrameWork.ElmeLin
     public static void CacheUpdate(String key)
     {
       KCacheUserInfo temp = GetCache();
-      // Keys are stored lower-cased by callers of this method, so lookups and removals use the
-      // lowered key.
+      // Keys are stored lower-cased, so lookups and removals use the lowered key.
       key = key.ToLower();
       lock (lockGobj)
       {
@@ -149,10 +148,10 @@ namespace Us.Core.FrameWork.ElmeLin
         {
           continue;//not async.. ~~20210623 不應該有此詭異的資料存在吧~
         }
-        // If user ids repeat, the first row read is kept.
-        if (!res_cache.list.ContainsKey(res_item.userid))
+        // If user ids repeat, the first row read is kept. Keys are lower-cased, as the lookups expect.
+        if (!res_cache.list.ContainsKey(res_item.userid.ToLower()))
         {
-          res_cache.list.Add(res_item.userid, res_item);
+          res_cache.list.Add(res_item.userid.ToLower(), res_item);
         }
       }
       return res_cache;
