@@ -35,18 +35,6 @@ namespace Us.Core.Entity
     /// </summary>
     public class Us_Core_Email_Set
     {
-        /// <summary>SMTP 服务器</summary>
-        public string email_smtp_server { get; set; }
-        /// <summary>SMTP 端口</summary>
-        public int email_smtp_port { get; set; }
-        /// <summary>是否使用 SSL（1 是）</summary>
-        public int email_smtp_ssl { get; set; }
-        /// <summary>发信账号</summary>
-        public string email_account { get; set; }
-        /// <summary>发信密码</summary>
-        public string email_password { get; set; }
-        /// <summary>发信人显示名</summary>
-        public string email_display_name { get; set; }
     }
 
     /// <summary>
@@ -56,12 +44,6 @@ namespace Us.Core.Entity
     {
         /// <summary>发送通道</summary>
         public Us_Core_SMS_ServerType servertype { get; set; }
-        /// <summary>服务商账号</summary>
-        public string smsaccesskey { get; set; }
-        /// <summary>服务商密钥</summary>
-        public string smsaccesssecret { get; set; }
-        /// <summary>短信签名</summary>
-        public string smssignname { get; set; }
         /// <summary>验证码短信的模板码</summary>
         public string smsparacode { get; set; }
         /// <summary>模板信息短信的模板码</summary>

@@ -90,15 +90,15 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             string setupOrig = File.Exists(setupFile) ? File.ReadAllText(setupFile) : null;
             try
             {
-                Assert.Equal(0, KBasicConfigTools.Us_Core_Email_Set_Config_Save(new Us_Core_Email_Set { email_smtp_server = "smtp.t", email_smtp_port = 465 }));
+                Assert.Equal(0, KBasicConfigTools.Us_Core_Email_Set_Config_Save(new Us_Core_Email_Set()));
                 Assert.Equal(0, KBasicConfigTools.Us_Core_SMS_Set_Config_Save(new Us_Core_SMS_Set { servertype = Us_Core_SMS_ServerType.Server_22_SMS, smsparacode = "C1" }));
                 Assert.Equal(0, KBasicConfigTools.Us_Core_Upload_Set_Config_Save(new Us_Core_Upload_Set { upload_max_size = 5, msg_error_ext = "stored" }));
-                Assert.Equal(465, KBasicConfigTools.Us_Core_Email_Set_Config().email_smtp_port);
+                Assert.NotNull(KBasicConfigTools.Us_Core_Email_Set_Config());
                 Us_Core_SMS_Set sms = KBasicConfigTools.Us_Core_SMS_Set_Config();
                 Assert.Equal((Us_Core_SMS_ServerType.Server_22_SMS, "C1"), (sms.servertype, sms.smsparacode));
                 Us_Core_Upload_Set up = KBasicConfigTools.Us_Core_Upload_Set_Config();
                 Assert.Equal((5, "/UsFile/upload/", KRC_Basic.UsUpload_msg_error_ext), (up.upload_max_size, up.upload_path, up.msg_error_ext));
-                Assert.Contains("smtp.t", Scalar("select sSACValue from TB_SysRunAddConfig where sSACID='UsK_EMail_Send_Server'"));
+                Assert.Equal("{}", Scalar("select sSACValue from TB_SysRunAddConfig where sSACID='UsK_EMail_Send_Server'"));
                 Assert.Contains("C1", Scalar("select sSACValue from TB_SysRunAddConfig where sSACID='UsCore_SMS_Set_Config'"));
                 Assert.Contains("\"upload_max_size\":5", Scalar("select sSACValue from TB_SysRunAddConfig where sSACID='UsCore_Upload_Set_Config'"));
 
