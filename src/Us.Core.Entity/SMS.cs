@@ -16,8 +16,6 @@ namespace Us.Core.Entity
     /// </summary>
     public enum Us_Core_SMS_ServerType
     {
-        /// <summary>直连短信服务商（SMSInTools）</summary>
-        Server_Direct = 0,
         /// <summary>经云平台发送（KIMTAgentTools）</summary>
         Server_22_SMS = 22
     }

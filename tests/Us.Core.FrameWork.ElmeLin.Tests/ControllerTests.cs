@@ -139,9 +139,9 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             string token = Login("tweb_u3", "");
             TWebController.Probe = c =>
             {
-                c.Log(FuncMVC.User, "TWebLog1", new TWebEntity { sAID = "7", sUpdateNameUserID = "x" });
-                c.LogKss(FuncMVC.User, "TWebLog2", new TWebEntity { sAID = "" });
-                c.LogV2(FuncMVC.Role, "TWebLog3", new { a = 1 });
+                c.Log((FuncMVC)2, "TWebLog1", new TWebEntity { sAID = "7", sUpdateNameUserID = "x" });
+                c.LogKss((FuncMVC)2, "TWebLog2", new TWebEntity { sAID = "" });
+                c.LogV2((FuncMVC)3, "TWebLog3", new { a = 1 });
                 var v = c.ViewData;
                 return KControlTools.KActionResultJson(new { h = v["web_add_html"], i = v["web_add_index_html"], g = v["gotourl"], d = v["NowDay"], w = v["winscripts"] });
             };

@@ -151,14 +151,14 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
         {
             UseSqlite();
             var page = new PaginationPage { sMVCUserID = "ttok_lu", sMVCOID = "ttok_lo" };
-            DBLogTools.Log(FuncMVC.Role, "ttok_log_add", new LogEntity { sAID = "7", sAddNameUserID = "u", sName = "n" }, page);
-            DBLogTools.Log(FuncMVC.Role, "ttok_log_amend", new LogEntity { sAID = "7", sUpdateNameUserID = "u" }, page);
-            DBLogTools.Log(FuncMVC.Role, "ttok_log_noid", new LogEntity { sAID = "" }, page);
-            DBLogTools.Log(FuncMVC.Role, "ttok_log_noidprop", new NoIdEntity { sName = "n" }, page);
-            DBLogTools.Log(FuncMVC.Role, "ttok_log_null", null, page);
-            DBLogTools.Log(FuncMVC.User, OprType.Delete, "ttok_log_del", new LogEntity { sAID = "7" }, page, false);
-            DBLogTools.Log(FuncMVC.User, OprType.Login, "ttok_log_text", "free text", page);
-            DBLogTools.Log(FuncMVC.User, OprType.Login, "ttok_log_user", "by id", "ttok_u9");
+            DBLogTools.Log((FuncMVC)3, "ttok_log_add", new LogEntity { sAID = "7", sAddNameUserID = "u", sName = "n" }, page);
+            DBLogTools.Log((FuncMVC)3, "ttok_log_amend", new LogEntity { sAID = "7", sUpdateNameUserID = "u" }, page);
+            DBLogTools.Log((FuncMVC)3, "ttok_log_noid", new LogEntity { sAID = "" }, page);
+            DBLogTools.Log((FuncMVC)3, "ttok_log_noidprop", new NoIdEntity { sName = "n" }, page);
+            DBLogTools.Log((FuncMVC)3, "ttok_log_null", null, page);
+            DBLogTools.Log((FuncMVC)2, OprType.Delete, "ttok_log_del", new LogEntity { sAID = "7" }, page, false);
+            DBLogTools.Log((FuncMVC)2, OprType.Login, "ttok_log_text", "free text", page);
+            DBLogTools.Log((FuncMVC)2, OprType.Login, "ttok_log_user", "by id", "ttok_u9");
 
             // module|type|info|oid|user
             string Row(string t) => Scalar("select sLogModel||'|'||sLogType||'|'||coalesce(sLogInfo,'')||'|'||sOID||'|'||sUserID from TB_SystemLog where sLogTitle='ttok_log_" + t + "'");
@@ -195,12 +195,12 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
         {
             Assert.False(KLicTools.SoftIsCopyRight());
             Assert.Equal("", KLicTools.SoftLicKey());
-            Assert.False(OPowerTools.Us_PowerCheck_IsHave(FuncMVC.System));
+            Assert.False(OPowerTools.Us_PowerCheck_IsHave((FuncMVC)1));
             string msg = UsKShowErrorTypeTools.GetErrorMsg(UsKShowErrorType.General);
 
-            JObject j = JObject.Parse(Assert.IsType<ContentResult>(OPowerTools.Us_PowerCheck(FuncMVC.User)).Content);
+            JObject j = JObject.Parse(Assert.IsType<ContentResult>(OPowerTools.Us_PowerCheck((FuncMVC)2)).Content);
             Assert.Equal((1, msg), ((int)j["result"], (string)j["msg"]));
-            ViewResult v = Assert.IsType<ViewResult>(OPowerTools.Us_PowerCheckView(FuncMVC.User));
+            ViewResult v = Assert.IsType<ViewResult>(OPowerTools.Us_PowerCheckView((FuncMVC)2));
             Assert.Equal(("/Views/ErrorShow.cshtml", (object)msg), (v.ViewName, v.ViewData["ErrorMsg"]));
         }
 
