@@ -3,32 +3,16 @@ using System.Collections.Generic;
 namespace Us.Core.Entity
 {
     /// <summary>
-    /// 仪表盘查询参数（UsAnalyTools.UsGetDashboardInfo 从 URL 读取）
+    /// 仪表盘查询参数（UsAnalyTools.UsGetDashboardInfo 从 URL 读取，不做 SQL 危险字符处理），另带扩展参数
     /// </summary>
-    public class DashboardInfo
+    public class DashboardInfo : Us_DashboardInfo_Para
     {
-        /// <summary>开始日期</summary>
-        public string usdates { get; set; }
-        /// <summary>结束日期</summary>
-        public string usdatee { get; set; }
-        /// <summary>单位ID，已加引号，可直接用于 in (...)</summary>
-        public string usegid { get; set; }
-        /// <summary>统计方式，默认 day</summary>
-        public string ustype { get; set; }
-        /// <summary>大屏标记</summary>
-        public string usbig { get; set; }
-        /// <summary>查询类型</summary>
-        public string selecttype { get; set; }
-        /// <summary>键ID</summary>
-        public string keyid { get; set; }
-        /// <summary>键名称</summary>
-        public string keyname { get; set; }
         /// <summary>扩展参数</summary>
         public string sExt { get; set; }
     }
 
     /// <summary>
-    /// 仪表盘查询参数，已做 SQL 危险字符处理（UsAnalyTools.Us_DashboardInfo_Get_Para）
+    /// 仪表盘查询参数（UsAnalyTools.Us_DashboardInfo_Get_Para 从 URL 读取，已做 SQL 危险字符处理）
     /// </summary>
     public class Us_DashboardInfo_Para
     {
@@ -36,7 +20,7 @@ namespace Us.Core.Entity
         public string usdates { get; set; }
         /// <summary>结束日期</summary>
         public string usdatee { get; set; }
-        /// <summary>单位ID，已加引号，可直接用于 in (...)</summary>
+        /// <summary>单位ID，放进 in (...)：从 URL 读取时去掉首尾的 ' 与 , 后整体加单引号（多个以 | 连接）</summary>
         public string usegid { get; set; }
         /// <summary>统计方式，默认 day</summary>
         public string ustype { get; set; }

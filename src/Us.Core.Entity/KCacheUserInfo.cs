@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Us.Core.Entity
 {
     /// <summary>
-    /// 用户缓存，Key=用户ID
+    /// 用户缓存，Key=小写的用户ID
     /// </summary>
     public class KCacheUserInfo
     {

@@ -56,14 +56,11 @@ namespace Us.Core.Entity
     /// </summary>
     public class TB_SysSmsCheck
     {
-        public string iID { get; set; }
         /// <summary>手机号</summary>
         public string sUserTel { get; set; }
         /// <summary>验证码</summary>
         public string sSmsCode { get; set; }
         /// <summary>是否可用</summary>
         public string sIsEnable { get; set; }
-        /// <summary>发送时间</summary>
-        public string dCreateDate { get; set; }
     }
 }

@@ -55,8 +55,6 @@ namespace Us.Core.Entity
     /// </summary>
     public class Us_Core_Upload_Set
     {
-        /// <summary>允许上传的扩展名（逗号分隔）</summary>
-        public string upload_ext { get; set; }
         /// <summary>单个文件的最大大小（MB）</summary>
         public int upload_max_size { get; set; }
         /// <summary>上传保存的虚拟目录</summary>
@@ -80,10 +78,6 @@ namespace Us.Core.Entity
             if (c == null)
             {
                 c = new Us_Core_Upload_Set();
-            }
-            if (string.IsNullOrEmpty(c.upload_ext))
-            {
-                c.upload_ext = ".jpg,.jpeg,.png,.gif,.bmp,.pdf,.doc,.docx,.xls,.xlsx,.ppt,.pptx,.txt,.zip,.rar";
             }
             if (c.upload_max_size <= 0)
             {

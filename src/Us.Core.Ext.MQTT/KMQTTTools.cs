@@ -35,15 +35,12 @@ namespace Us.Core.Ext.MQTT
 
                 _client.ConnectAsync(ob.Build(), CancellationToken.None).GetAwaiter().GetResult();
 
-                if (item.mqtt_key.TopicList != null && item.mqtt_key.TopicList.Count > 0)
+                MqttClientSubscribeOptionsBuilder sb = factory.CreateSubscribeOptionsBuilder();
+                foreach (string topic in item.mqtt_key.TopicList)
                 {
-                    MqttClientSubscribeOptionsBuilder sb = factory.CreateSubscribeOptionsBuilder();
-                    foreach (string topic in item.mqtt_key.TopicList)
-                    {
-                        sb = sb.WithTopicFilter(topic);
-                    }
-                    _client.SubscribeAsync(sb.Build(), CancellationToken.None).GetAwaiter().GetResult();
+                    sb = sb.WithTopicFilter(topic);
                 }
+                _client.SubscribeAsync(sb.Build(), CancellationToken.None).GetAwaiter().GetResult();
 
                 ret.result = 0;
             }

@@ -1,5 +1,3 @@
-using System;
-using System.Linq;
 using Us.Standard.UsTools;
 
 namespace Us.Core.FrameWork.UsTools
@@ -10,15 +8,11 @@ namespace Us.Core.FrameWork.UsTools
     public class UsExten
     {
         /// <summary>
-        /// 按 "|" 拆分（各项去掉前后空格，去掉空项）；null 得到空数组
+        /// 按 "|" 拆分，同 UsKExten.Ext_Split（各项去掉前后空格，去掉空项）；null 得到空数组
         /// </summary>
         public static string[] UsSplit(string s)
         {
-            if (string.IsNullOrEmpty(s))
-            {
-                return new string[0];
-            }
-            return s.Split('|').Select(x => x.Trim()).Where(x => x.Length > 0).ToArray();
+            return s.Ext_Split("|");
         }
 
         /// <summary>

@@ -48,7 +48,8 @@ namespace Us.Core.FrameWork.UsTools
                     USJsonStr = ReadBody(request);
                     if (!string.IsNullOrWhiteSpace(USJsonStr))
                     {
-                        JToken root = JToken.Parse(USJsonStr);
+                        // ISO 8601 日期文本保持为文本（JToken.Parse 会把它变成 DateTime，赋给字符串属性时格式就变了）
+                        JToken root = JsonConvert.DeserializeObject<JToken>(USJsonStr, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
                         if (root is JObject jo)
                         {
                             foreach (JProperty jp in jo.Properties())
@@ -65,20 +66,17 @@ namespace Us.Core.FrameWork.UsTools
             }
             catch (Exception ex)
             {
-                UsKLogTools.E("UserMVCToolsGetJson " + request?.Path.ToString(), ex);
+                UsKLogTools.E("UserMVCToolsGetJson " + request.Path.ToString(), ex);
             }
-            if (pPage != null)
+            string sKey = GetString(dict, "orderkey");
+            if (!string.IsNullOrEmpty(sKey) && IsOrderKeyName(sKey))
             {
-                string sKey = GetString(dict, "orderkey");
-                if (!string.IsNullOrEmpty(sKey) && IsOrderKeyName(sKey))
-                {
-                    pPage.sKeyID = sKey;
-                }
-                string sOrder = GetString(dict, "order").Trim().ToLower();
-                if (sOrder == "asc" || sOrder == "desc")
-                {
-                    pPage.sOrder = sOrder;
-                }
+                pPage.sKeyID = sKey;
+            }
+            string sOrder = GetString(dict, "order").Trim().ToLower();
+            if (sOrder == "asc" || sOrder == "desc")
+            {
+                pPage.sOrder = sOrder;
             }
             return dict;
         }
@@ -164,10 +162,6 @@ namespace Us.Core.FrameWork.UsTools
 
         private static string ReadBody(HttpRequest request)
         {
-            if (request.Body == null)
-            {
-                return "";
-            }
             if (request.Body.CanSeek)
             {
                 request.Body.Position = 0;

@@ -8,14 +8,10 @@ namespace Us.Core.FrameWork.Utils
         /// <summary>
         /// 页码（从1开始）
         /// </summary>
-        public int page { get; set; } = 1;
+        public int page { get; set; }
         /// <summary>
         /// 每页条数
         /// </summary>
-        public int pagesize { get; set; } = 10;
-        /// <summary>
-        /// 总条数
-        /// </summary>
-        public int count { get; set; }
+        public int pagesize { get; set; }
     }
 }

@@ -8,6 +8,6 @@ namespace Us.Core.FrameWork.Utils
     public class KCacheObj
     {
         /// <summary>缓存的键值</summary>
-        public Dictionary<string, string> list { get; set; } = new Dictionary<string, string>();
+        public Dictionary<string, string> list { get; } = new Dictionary<string, string>();
     }
 }

@@ -14,14 +14,6 @@ namespace Us.Core.FrameWork.Utils
     public class KU_Page_Para
     {
         /// <summary>
-        /// 页码（从1开始）
-        /// </summary>
-        public int page { get; set; } = 1;
-        /// <summary>
-        /// 每页条数
-        /// </summary>
-        public int pagesize { get; set; } = 10;
-        /// <summary>
         /// 排序字段
         /// </summary>
         public string orderkey { get; set; }

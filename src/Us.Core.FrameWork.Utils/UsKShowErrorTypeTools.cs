@@ -1,4 +1,5 @@
 using Us.Core.Entity;
+using Us.Core.FrameWork.Resources;
 
 namespace Us.Core.FrameWork.Utils
 {
@@ -19,7 +20,7 @@ namespace Us.Core.FrameWork.Utils
                 case UsKShowErrorType.NotAdministrator:
                     return "需要系统管理员权限";
                 case UsKShowErrorType._403:
-                    return "无权限访问该页面";
+                    return KRF_Tools.OBasic_NoPagePermission;
                 default:
                     return "没有该功能的权限";
             }

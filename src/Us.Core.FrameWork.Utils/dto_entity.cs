@@ -28,17 +28,5 @@ namespace Us.Core.FrameWork.Utils
     /// </summary>
     public class dto_entity_import
     {
-        /// <summary>
-        /// 实体对象，类名即表名
-        /// </summary>
-        public object entity { get; set; }
-        /// <summary>
-        /// 导入的 Excel 文件（虚拟路径）
-        /// </summary>
-        public string path { get; set; }
-        /// <summary>
-        /// 工作表名
-        /// </summary>
-        public string sheet { get; set; } = "Sheet1";
     }
 }

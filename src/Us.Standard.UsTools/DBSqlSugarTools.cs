@@ -17,7 +17,7 @@ namespace Us.Standard.UsTools
             }
             catch (Exception ex)
             {
-                Console.Error.WriteLine("[DBSqlSugarTools] " + ex.Message);
+                UsKLogTools.SQL("DBSqlSugarTools " + typeof(T).Name, ex);
                 return -1;
             }
         }
@@ -26,11 +26,11 @@ namespace Us.Standard.UsTools
         {
             try
             {
-                return db.Updateable(entity, true) > 0 ? 0 : -1;
+                return db.Updateable(entity) > 0 ? 0 : -1;
             }
             catch (Exception ex)
             {
-                Console.Error.WriteLine("[DBSqlSugarTools] " + ex.Message);
+                UsKLogTools.SQL("DBSqlSugarTools " + typeof(T).Name, ex);
                 return -1;
             }
         }

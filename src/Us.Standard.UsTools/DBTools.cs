@@ -14,12 +14,6 @@ namespace Us.Standard.UsTools
         {
             return new Microsoft.Data.Sqlite.SqliteConnection(sConnString);
         }
-
-        public override int ExecuteProc(ref DBExecProcSet dbset)
-        {
-            dbset.errormsg = "SQLite has no stored procedures: " + dbset.ProcName;
-            return -1;
-        }
     }
 
     /// <summary>MySQL / MariaDB（MySqlConnector）</summary>

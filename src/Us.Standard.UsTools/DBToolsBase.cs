@@ -12,7 +12,7 @@ namespace Us.Standard.UsTools
     /// <summary>
     /// IDbTools over ADO.NET, shared by every engine: each call opens its own connection. A subclass
     /// names the engine and makes the connection; ODBC also writes parameters as "?".
-    /// Errors are written to the console and reported as -1 (ExecuteSQLScalar: "").
+    /// Errors are written to the SQL log (UsKLogTools.SQL) and reported as -1 (ExecuteSQLScalar: "").
     /// </summary>
     public abstract class DBToolsBase : IDbTools
     {
@@ -85,7 +85,7 @@ namespace Us.Standard.UsTools
                 using (DbConnection conn = OpenConnection())
                 using (DbCommand cmd = NewCommand(conn, sSQL, null))
                 {
-                    return ToText(cmd.ExecuteScalar());
+                    return cmd.ExecuteScalar().Ext_IsDBNull();
                 }
             }
             catch (Exception ex)
@@ -97,7 +97,7 @@ namespace Us.Standard.UsTools
         #endregion
 
         #region 存储过程
-        public virtual int ExecuteProc(ref DBExecProcSet dbset)
+        public int ExecuteProc(ref DBExecProcSet dbset)
         {
             dbset.errormsg = "";
             try
@@ -107,27 +107,22 @@ namespace Us.Standard.UsTools
                 {
                     cmd.CommandType = CommandType.StoredProcedure;
                     cmd.CommandText = ProcCommandText(dbset);
-                    var pairs = new List<KeyValuePair<DBExecPara, DbParameter>>();
                     foreach (DBExecPara p in dbset.list)
                     {
                         DbParameter dp = cmd.CreateParameter();
                         dp.ParameterName = ProcParaName(p.ParaName);
                         dp.DbType = p.ParaType;
-                        if (p.ParaSize > 0)
-                        {
-                            dp.Size = p.ParaSize;
-                        }
+                        dp.Size = p.ParaSize;
                         dp.Direction = p.ParaDirection;
                         dp.Value = p.ODBValue ?? DBNull.Value;
                         cmd.Parameters.Add(dp);
-                        pairs.Add(new KeyValuePair<DBExecPara, DbParameter>(p, dp));
                     }
                     cmd.ExecuteNonQuery();
-                    foreach (var pair in pairs)
+                    for (int i = 0; i < dbset.list.Count; i++)
                     {
-                        if (pair.Key.ParaDirection != ParameterDirection.Input)
+                        if (dbset.list[i].ParaDirection != ParameterDirection.Input)
                         {
-                            pair.Key.ODBValue = pair.Value.Value;
+                            dbset.list[i].ODBValue = cmd.Parameters[i].Value;
                         }
                     }
                 }
@@ -166,13 +161,11 @@ namespace Us.Standard.UsTools
                     Dictionary<string, DbColumn> columns = ReadColumns(conn, sTable);
                     var names = new List<string>();
                     var pars = new List<KeyValuePair<string, object>>();
-                    foreach (EntityMember m in EntityMember.Of(entity.GetType()))
+                    foreach (PropertyInfo m in Members(entity.GetType()))
                     {
                         object v = m.GetValue(entity);
-                        if (v == null || m.IsIgnore || !columns.TryGetValue(m.ColumnName, out DbColumn col))
-                            continue;
-                        // An identity key, or the iID key left empty, is given by the database.
-                        if (m.IsIdentity || (string.Equals(m.Name, KPblTools._pbl_id, StringComparison.OrdinalIgnoreCase) && IsEmptyKey(v)))
+                        // An identity key is given by the database.
+                        if (v == null || IsIdentity(m) || !columns.TryGetValue(m.Name, out DbColumn col))
                             continue;
                         names.Add(col.Name);
                         pars.Add(new KeyValuePair<string, object>("p" + pars.Count, ToColumnValue(v, col.Type)));
@@ -203,8 +196,8 @@ namespace Us.Standard.UsTools
             try
             {
                 string sTable = entity.GetType().Name;
-                List<EntityMember> members = EntityMember.Of(entity.GetType());
-                EntityMember key = members.FirstOrDefault(m => string.Equals(m.Name, sKeyName, StringComparison.OrdinalIgnoreCase));
+                PropertyInfo[] members = Members(entity.GetType());
+                PropertyInfo key = members.FirstOrDefault(m => string.Equals(m.Name, sKeyName, StringComparison.OrdinalIgnoreCase));
                 object keyValue = key?.GetValue(entity);
                 if (keyValue == null)
                 {
@@ -214,13 +207,13 @@ namespace Us.Standard.UsTools
                 using (DbConnection conn = OpenConnection())
                 {
                     Dictionary<string, DbColumn> columns = ReadColumns(conn, sTable);
-                    DbColumn keyCol = columns[key.ColumnName];
+                    DbColumn keyCol = columns[key.Name];
                     var sets = new List<string>();
                     var pars = new List<KeyValuePair<string, object>>();
-                    foreach (EntityMember m in members)
+                    foreach (PropertyInfo m in members)
                     {
                         object v = m.GetValue(entity);
-                        if (m == key || v == null || m.IsIgnore || m.IsIdentity || !columns.TryGetValue(m.ColumnName, out DbColumn col))
+                        if (m == key || v == null || IsIdentity(m) || !columns.TryGetValue(m.Name, out DbColumn col))
                             continue;
                         string sPara = "p" + pars.Count;
                         sets.Add(col.Name + "=" + ParaMark(sPara));
@@ -248,7 +241,7 @@ namespace Us.Standard.UsTools
         public object DataRowToEntityV2(DataRow dr, object entity, bool isCaseSensitive)
         {
             DataColumnCollection cols = dr.Table.Columns;
-            foreach (EntityMember m in EntityMember.Of(entity.GetType()))
+            foreach (PropertyInfo m in Members(entity.GetType()))
             {
                 if (!m.CanWrite)
                     continue;
@@ -259,7 +252,7 @@ namespace Us.Standard.UsTools
                     continue;
                 try
                 {
-                    m.SetValue(entity, ConvertTo(dr[col], m.Type));
+                    m.SetValue(entity, ConvertTo(dr[col], m.PropertyType));
                 }
                 catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException)
                 {
@@ -271,7 +264,7 @@ namespace Us.Standard.UsTools
         #endregion
 
         #region 内部
-        protected DbConnection OpenConnection()
+        private DbConnection OpenConnection()
         {
             DbConnection conn = CreateConnection();
             conn.Open();
@@ -310,22 +303,10 @@ namespace Us.Standard.UsTools
             {
                 for (int i = 0; i < reader.FieldCount; i++)
                 {
-                    ret[reader.GetName(i)] = new DbColumn() { Name = reader.GetName(i), Type = FieldType(reader, i) };
+                    ret[reader.GetName(i)] = new DbColumn() { Name = reader.GetName(i), Type = reader.GetFieldType(i) };
                 }
             }
             return ret;
-        }
-
-        private static Type FieldType(DbDataReader reader, int i)
-        {
-            try
-            {
-                return reader.GetFieldType(i) ?? typeof(object);
-            }
-            catch (Exception)
-            {
-                return typeof(object);
-            }
         }
 
         /// <summary>
@@ -346,7 +327,7 @@ namespace Us.Standard.UsTools
             for (int i = 0; i < n; i++)
             {
                 Type[] types = rows.Select(r => r[i]).Where(v => v != null && !(v is DBNull)).Select(v => v.GetType()).Distinct().ToArray();
-                Type t = types.Length == 1 ? types[0] : types.Length == 0 ? FieldType(reader, i) : typeof(object);
+                Type t = types.Length == 1 ? types[0] : types.Length == 0 ? reader.GetFieldType(i) : typeof(object);
                 string sName = reader.GetName(i);
                 string sUnique = sName;
                 for (int k = 1; dt.Columns.Contains(sUnique); k++)
@@ -362,22 +343,9 @@ namespace Us.Standard.UsTools
             return dt;
         }
 
-        private static bool IsEmptyKey(object v)
-        {
-            if (v is string s)
-                return s.Trim() == "";
-            if (v.GetType().IsPrimitive && !(v is bool) && !(v is char))
-                return Convert.ToDecimal(v, CultureInfo.InvariantCulture) == 0;
-            return false;
-        }
-
         /// <summary>The value in the column's type where it converts (PostgreSQL compares types strictly).</summary>
         private static object ToColumnValue(object v, Type columnType)
         {
-            if (v.GetType().IsEnum)
-                v = Convert.ToInt64(v, CultureInfo.InvariantCulture);
-            if (columnType == typeof(object) || columnType.IsInstanceOfType(v))
-                return v;
             try
             {
                 return ConvertTo(v, columnType);
@@ -388,89 +356,27 @@ namespace Us.Standard.UsTools
             }
         }
 
-        /// <summary>Converts a database value to a member's type.</summary>
-        protected static object ConvertTo(object v, Type t)
+        private static object ConvertTo(object v, Type t)
         {
-            Type u = Nullable.GetUnderlyingType(t) ?? t;
-            if (u.IsInstanceOfType(v))
-                return v;
-            if (u == typeof(string))
-                return ToText(v);
-            if (u.IsEnum)
-                return v is string es ? Enum.Parse(u, es, true) : Enum.ToObject(u, Convert.ToInt64(v, CultureInfo.InvariantCulture));
-            if (u == typeof(bool) && v is string bs)
-            {
-                bs = bs.Trim();
-                return bs == "1" || (bs != "0" && bool.Parse(bs));
-            }
-            if (u == typeof(Guid))
-                return v is byte[] bytes ? new Guid(bytes) : Guid.Parse(v.ToString());
-            if (u == typeof(DateTime) && v is string ds)
-                return DateTime.Parse(ds, CultureInfo.InvariantCulture);
-            return Convert.ChangeType(v, u, CultureInfo.InvariantCulture);
-        }
-
-        private static string ToText(object v)
-        {
-            if (v == null || v is DBNull)
-                return "";
-            if (v is DateTime d)
-                return d.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-            return Convert.ToString(v, CultureInfo.InvariantCulture);
+            return t.IsInstanceOfType(v) ? v : Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
         }
 
         private void LogError(string sSQL, Exception ex)
         {
-            Console.Error.WriteLine("[" + GetType().Name + "] " + ex.Message + " | " + sSQL);
+            UsKLogTools.SQL(GetType().Name + " " + sSQL, ex);
         }
 
-        /// <summary>A public property or field of an entity, with its SugarColumn settings.</summary>
-        private class EntityMember
+        /// <summary>The entity's public properties.</summary>
+        private static PropertyInfo[] Members(Type t)
         {
-            private PropertyInfo _p;
-            private FieldInfo _f;
-
-            public string Name => _p?.Name ?? _f.Name;
-            public Type Type => _p?.PropertyType ?? _f.FieldType;
-            public bool CanWrite => _p == null ? !_f.IsInitOnly : _p.CanWrite;
-            public string ColumnName { get; private set; }
-            public bool IsIgnore { get; private set; }
-            public bool IsIdentity { get; private set; }
-
-            public object GetValue(object o) => _p != null ? _p.GetValue(o) : _f.GetValue(o);
-
-            public void SetValue(object o, object v)
-            {
-                if (_p != null)
-                    _p.SetValue(o, v);
-                else
-                    _f.SetValue(o, v);
-            }
-
-            public static List<EntityMember> Of(Type t)
-            {
-                var ret = new List<EntityMember>();
-                foreach (PropertyInfo p in t.GetProperties(BindingFlags.Public | BindingFlags.Instance))
-                {
-                    if (p.CanRead && p.GetIndexParameters().Length == 0)
-                        ret.Add(Make(p, null, p.GetCustomAttribute<SugarColumn>()));
-                }
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.Instance))
-                {
-                    ret.Add(Make(null, f, f.GetCustomAttribute<SugarColumn>()));
-                }
-                return ret;
-            }
-
-            private static EntityMember Make(PropertyInfo p, FieldInfo f, SugarColumn attr)
-            {
-                var m = new EntityMember() { _p = p, _f = f };
-                m.ColumnName = string.IsNullOrEmpty(attr?.ColumnName) ? m.Name : attr.ColumnName;
-                m.IsIgnore = attr?.IsIgnore ?? false;
-                m.IsIdentity = attr?.IsIdentity ?? false;
-                return m;
-            }
+            return t.GetProperties(BindingFlags.Public | BindingFlags.Instance);
         }
+
+        private static bool IsIdentity(PropertyInfo p)
+        {
+            return p.GetCustomAttribute<SugarColumn>()?.IsIdentity == true;
+        }
+
         #endregion
     }
 }

@@ -1,11 +1,8 @@
 using System.Linq;
-using Newtonsoft.Json;
 using Us.Core.Entity;
 using Us.Core.FrameWork;
 using Us.Core.FrameWork.ElmeLin;
 using Us.Core.FrameWork.Resources;
-using Us.Core.FrameWork.UsTools;
-using Us.Core.FrameWork.Utils;
 
 namespace Us.Standard.UsTools
 {
@@ -29,8 +26,8 @@ namespace Us.Standard.UsTools
         {
             APIResult r = new APIResult();
             var now = UsKDateTools.Now();
-            TokenSSOUserInfo u = KTokenConfigTools.GetCache().Values.ToList()
-                .Where(t => t != null && t.userid == para.UserID && t.expires >= now)
+            TokenSSOUserInfo u = KTokenConfigTools.GetCache().Values
+                .Where(t => t.userid == para.UserID && t.expires >= now)
                 .OrderByDescending(t => t.expires)
                 .FirstOrDefault();
             if (u == null)
@@ -39,9 +36,7 @@ namespace Us.Standard.UsTools
                 r.msg = KRF_Tools.OBasic_CannotGetData;
                 return r;
             }
-            // 返回副本，调用方对它的修改不影响Token缓存
-            r.result = 0;
-            r.data = JsonConvert.DeserializeObject<TokenSSOUserInfo>(JsonConvert.SerializeObject(u));
+            r.data = u;
             return r;
         }
     }

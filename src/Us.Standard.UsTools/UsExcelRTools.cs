@@ -39,15 +39,8 @@ namespace Us.Standard.UsTools
             int iColumn = head.LastCellNum;
             for (int c = 0; c < iColumn; c++)
             {
-                string sName = formatter.FormatCellValue(head.GetCell(c), evaluator).Trim();
-                if (string.IsNullOrEmpty(sName))
-                {
-                    dt.Columns.Add();
-                }
-                else
-                {
-                    dt.Columns.Add(sName, typeof(string));
-                }
+                // An empty caption gets the default name Column1, Column2...
+                dt.Columns.Add(formatter.FormatCellValue(head.GetCell(c), evaluator));
             }
             for (int r = sheet.FirstRowNum + 1; r <= sheet.LastRowNum; r++)
             {

@@ -8,29 +8,18 @@ namespace Us.Standard.UsTools
     /// </summary>
     public class UsKCacheTools
     {
-        internal static readonly MemoryCache Cache = new MemoryCache(new MemoryCacheOptions());
+        private static readonly MemoryCache Cache = new MemoryCache(new MemoryCacheOptions());
 
         /// <summary>
-        /// 保存对象，iMinutes 分钟后失效（iMinutes &lt;= 0 时不失效）
+        /// 保存对象，iMinutes 分钟后失效
         /// </summary>
         public static void UsSetCache(string sKey, object obj, int iMinutes)
         {
-            if (string.IsNullOrEmpty(sKey))
-            {
-                return;
-            }
-            if (iMinutes > 0)
-            {
-                Cache.Set(sKey, obj, TimeSpan.FromMinutes(iMinutes));
-            }
-            else
-            {
-                Cache.Set(sKey, obj);
-            }
+            Cache.Set(sKey, obj, TimeSpan.FromMinutes(iMinutes));
         }
 
         /// <summary>
-        /// 读取对象，没有或已失效时得 null
+        /// 读取对象，没有或已失效时得 null（键来自请求，可能为空）
         /// </summary>
         public static object UsGetCacheObj(string sKey)
         {
@@ -47,30 +36,26 @@ namespace Us.Standard.UsTools
     /// </summary>
     public class UsKICacheTools<T>
     {
-        private readonly string _key = "UsKICacheTools_" + typeof(T).FullName + "_" + Guid.NewGuid().ToString("N");
+        private volatile object _obj;
 
         /// <summary>
-        /// 读取缓存的对象，没有或类型不符时得 default
+        /// 读取缓存的对象，没有时得 default
         /// </summary>
         public TR GetCache<TR>()
         {
-            if (UsKCacheTools.Cache.TryGetValue(_key, out object obj) && obj is TR)
-            {
-                return (TR)obj;
-            }
-            return default(TR);
+            return _obj is TR r ? r : default(TR);
         }
 
         /// <summary>保存对象</summary>
         public void SetCache(T obj)
         {
-            UsKCacheTools.Cache.Set(_key, (object)obj);
+            _obj = obj;
         }
 
         /// <summary>移除缓存的对象</summary>
         public void RemoveCache()
         {
-            UsKCacheTools.Cache.Remove(_key);
+            _obj = null;
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Us.Standard.UsTools
         }
 
         /// <summary>
-        /// 读取配置；文件不存在或为空时返回 default(T)
+        /// 读取配置；文件不存在时返回 default(T)
         /// </summary>
         public static T UsGetConfig<T>(string sKey)
         {
@@ -39,10 +39,6 @@ namespace Us.Standard.UsTools
                     return default(T);
                 }
                 sJson = File.ReadAllText(sFile, Encoding.UTF8);
-            }
-            if (string.IsNullOrWhiteSpace(sJson))
-            {
-                return default(T);
             }
             return JsonConvert.DeserializeObject<T>(sJson);
         }

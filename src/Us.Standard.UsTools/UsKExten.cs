@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
 
 namespace Us.Standard.UsTools
 {
@@ -96,10 +97,7 @@ namespace Us.Standard.UsTools
             {
                 return new string[0];
             }
-            return s.Split(new string[] { sSplit }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(x => x.Trim())
-                .Where(x => x.Length > 0)
-                .ToArray();
+            return s.Split(sSplit, StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries);
         }
 
         /// <summary>
@@ -180,50 +178,38 @@ namespace Us.Standard.UsTools
         /// </summary>
         public static string UsK_GetURL_PathAndQuery(this HttpRequest request)
         {
-            if (request == null)
-            {
-                return "";
-            }
             return request.PathBase.ToString() + request.Path.ToString() + request.QueryString.ToString();
         }
 
         /// <summary>
-        /// 用 /bin/bash -c 执行命令，最多等待 Timeout 毫秒，返回标准输出（出错时返回错误信息，不抛出）
+        /// 用 /bin/bash -c 执行命令，最多等待 Timeout 毫秒（超时则结束它），返回标准输出；出错时记日志、返回 ""，不抛出
         /// </summary>
-        public static string String_Linux_Bash(this string cmd, int Timeout = 30000)
+        public static string String_Linux_Bash(this string cmd, int Timeout)
         {
             try
             {
                 ProcessStartInfo psi = new ProcessStartInfo("/bin/bash")
                 {
                     RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                    UseShellExecute = false,
-                    CreateNoWindow = true
+                    UseShellExecute = false
                 };
                 psi.ArgumentList.Add("-c");
                 psi.ArgumentList.Add(cmd);
                 using (Process p = Process.Start(psi))
                 {
-                    var output = p.StandardOutput.ReadToEndAsync();
-                    var error = p.StandardError.ReadToEndAsync();
+                    Task<string> output = p.StandardOutput.ReadToEndAsync();
                     if (!p.WaitForExit(Timeout))
                     {
-                        try { p.Kill(true); } catch (Exception) { }
+                        p.Kill(true);
                         return "";
                     }
-                    string s = output.Result;
-                    if (p.ExitCode != 0 && string.IsNullOrEmpty(s))
-                    {
-                        s = error.Result;
-                    }
-                    return s;
+                    return output.Result;
                 }
             }
             catch (Exception ex)
             {
                 UsKLogTools.E("String_Linux_Bash", ex);
-                return ex.Message;
+                return "";
             }
         }
     }

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Text;
 
 namespace Us.Standard.UsTools
 {
@@ -24,11 +23,11 @@ namespace Us.Standard.UsTools
             }
             if (isAppend)
             {
-                File.AppendAllText(sFile, sContent, Encoding.UTF8);
+                File.AppendAllText(sFile, sContent);
             }
             else
             {
-                File.WriteAllText(sFile, sContent, Encoding.UTF8);
+                File.WriteAllText(sFile, sContent);
             }
         }
 

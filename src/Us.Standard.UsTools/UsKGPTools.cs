@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Us.Standard.UsTools
 {
@@ -7,24 +8,12 @@ namespace Us.Standard.UsTools
     /// </summary>
     public class UsKGPTools
     {
-        private static readonly object _lock = new object();
-        private static long _last = 0;
-
         /// <summary>
-        /// 按当前时间生成新编号（yyyyMMddHHmmssfff），同一进程内不重复
+        /// 按当前时间生成编号：yyyyMMddHHmmssfff
         /// </summary>
         public static string UsKDoIt_NewTimeID()
         {
-            lock (_lock)
-            {
-                long id = long.Parse(DateTime.Now.ToString("yyyyMMddHHmmssfff"));
-                if (id <= _last)
-                {
-                    id = _last + 1;
-                }
-                _last = id;
-                return id.ToString();
-            }
+            return DateTime.Now.ToString("yyyyMMddHHmmssfff", CultureInfo.InvariantCulture);
         }
     }
 }

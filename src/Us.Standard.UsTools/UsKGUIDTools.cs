@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 
 namespace Us.Standard.UsTools
 {
@@ -9,16 +8,11 @@ namespace Us.Standard.UsTools
     public class UsKGUIDTools
     {
         /// <summary>
-        /// 新的 GUID 文本：大写十六进制、不含连字符，长度为 iLength（默认 32）
+        /// 新的 GUID 文本：大写十六进制、不含连字符，取前 iLength 位（最多 32）
         /// </summary>
         public static string UsGetGUID(int iLength = 32)
         {
-            StringBuilder sb = new StringBuilder();
-            while (sb.Length < iLength)
-            {
-                sb.Append(Guid.NewGuid().ToString("N").ToUpperInvariant());
-            }
-            return sb.ToString(0, Math.Max(iLength, 0));
+            return Guid.NewGuid().ToString("N").ToUpperInvariant().Substring(0, iLength);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Us.Standard.UsTools
             KAPIResult k = new KAPIResult();
             try
             {
-                using (StringContent content = new StringContent(sJson ?? "", Encoding.UTF8, "application/json"))
+                using (StringContent content = new StringContent(sJson, Encoding.UTF8, "application/json"))
                 using (HttpResponseMessage rep = _client.PostAsync(sURL, content).GetAwaiter().GetResult())
                 {
                     string body = rep.Content.ReadAsStringAsync().GetAwaiter().GetResult();

@@ -37,7 +37,7 @@ namespace Us.Standard.UsTools
             JsonSerializerSettings settings = new JsonSerializerSettings();
             if (isDateFormat)
             {
-                settings.DateFormatString = string.IsNullOrEmpty(sDateFormat) ? DefaultDateFormat : sDateFormat;
+                settings.DateFormatString = sDateFormat;
             }
             if (isIgnoreNull)
             {

@@ -31,13 +31,13 @@ namespace Us.Standard.UsTools
         }
 
         /// <summary>错误信息</summary>
-        public static void E(string sMsg, Exception ex = null)
+        public static void E(string sMsg, Exception ex)
         {
             Write("Error", sMsg + (ex == null ? "" : " " + ex.ToString()));
         }
 
         /// <summary>SQL 相关信息</summary>
-        public static void SQL(string sMsg, Exception ex = null)
+        public static void SQL(string sMsg, Exception ex)
         {
             Write("SQL", sMsg + (ex == null ? "" : " " + ex.ToString()));
         }

@@ -19,10 +19,7 @@ namespace Us.Standard.UsTools
             {
                 sPath = sPath.Substring(1).TrimStart('/', '\\');
             }
-            else if (Path.IsPathRooted(sPath))
-            {
-                return Path.GetFullPath(sPath);
-            }
+            // Path.Combine keeps a rooted path as it is.
             IHostEnvironment env = UsServiceLocator.Instance?.GetService(typeof(IHostEnvironment)) as IHostEnvironment;
             string sRoot = env?.ContentRootPath ?? AppContext.BaseDirectory;
             return Path.GetFullPath(Path.Combine(sRoot, sPath));

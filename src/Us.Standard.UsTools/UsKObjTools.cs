@@ -21,15 +21,11 @@ namespace Us.Standard.UsTools
 
         /// <summary>
         /// 转换为 t 类型：null/DBNull 得 default；空文本对非字符串的可空类型得 null；
-        /// 枚举接受名称或数字；bool 接受 1/0/true/false；复杂类型接受 JSON 文本或 JToken。
+        /// 枚举接受名称或数字；bool 接受 1/0/true/false；JToken（JSON 对象/数组）按 t 整体转换。
         /// 不能转换时抛出异常。
         /// </summary>
-        internal static object ChangeType(object value, Type t)
+        private static object ChangeType(object value, Type t)
         {
-            if (value is JValue jv)
-            {
-                value = jv.Value;
-            }
             Type u = Nullable.GetUnderlyingType(t);
             bool isNullable = u != null || !t.IsValueType;
             Type target = u ?? t;
@@ -72,10 +68,6 @@ namespace Us.Standard.UsTools
                 if (s == "0") return false;
                 return bool.Parse(s);
             }
-            if (target == typeof(Guid))
-            {
-                return Guid.Parse(Convert.ToString(value, CultureInfo.InvariantCulture));
-            }
             if (target == typeof(DateTime) && s != null)
             {
                 DateTime d;
@@ -84,10 +76,6 @@ namespace Us.Standard.UsTools
                     return d;
                 }
                 return DateTime.Parse(s, CultureInfo.InvariantCulture);
-            }
-            if (s != null && !(value is IConvertible && typeof(IConvertible).IsAssignableFrom(target)))
-            {
-                return JsonConvert.DeserializeObject(s, target);
             }
             return Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
         }

@@ -11,7 +11,7 @@ namespace Us.Standard.UsTools
     {
         /// <summary>
         /// 实体的公共可读属性变成字典，键为属性名。
-        /// isSimpleOnly：只取简单类型（字符串、数字、bool、日期、枚举、Guid 及其可空类型）的属性；
+        /// isSimpleOnly：只取简单类型（字符串、数字、bool、日期、枚举及其可空类型）的属性，即 UsK_DictionaryToEntity 能从文本读回的；
         /// isLowerKey：键用小写；isRead：只要键，值都为 null（用于按键读取配置）。
         /// </summary>
         public static Dictionary<string, object> UsK_Get_EntityToDictionary_OneConfig(object entity, bool isSimpleOnly = false, bool isLowerKey = false, bool isRead = false)
@@ -80,8 +80,7 @@ namespace Us.Standard.UsTools
         private static bool IsSimpleType(Type t)
         {
             t = Nullable.GetUnderlyingType(t) ?? t;
-            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)
-                || t == typeof(DateTime) || t == typeof(DateTimeOffset) || t == typeof(Guid) || t == typeof(TimeSpan);
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime);
         }
     }
 }

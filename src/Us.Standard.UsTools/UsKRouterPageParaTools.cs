@@ -6,15 +6,11 @@ namespace Us.Standard.UsTools
     public class UsKRouterPageParaTools
     {
         /// <summary>
-        /// 去掉地址中 ? 或 # 起的参数部分，null 返回 ""
+        /// 去掉地址中 ? 起的参数部分
         /// </summary>
         public static string RemoveParas(string sURL)
         {
-            if (sURL == null)
-            {
-                return "";
-            }
-            int i = sURL.IndexOfAny(new char[] { '?', '#' });
+            int i = sURL.IndexOf('?');
             if (i >= 0)
             {
                 sURL = sURL.Substring(0, i);

@@ -8,9 +8,7 @@ namespace Us.Standard.UsTools
         /// <summary>不加连接词</summary>
         None = 0,
         /// <summary>and</summary>
-        And = 1,
-        /// <summary>or</summary>
-        Or = 2
+        And = 1
     }
 
     /// <summary>
@@ -32,7 +30,7 @@ namespace Us.Standard.UsTools
         /// <summary>
         /// 生成一个查询条件片段，如 " and t.UsUserID = 'x' "。值为空时返回 ""（不加条件）。
         /// Equal 的值中单引号写成两个；In 的值原样放进 ('...')，由调用方处理单引号。
-        /// sTable：字段前的表名或别名（空则不加）；isNumber：为 true 时 Equal 的值不加引号（只允许数字）；
+        /// sTable：字段前的表名或别名（空则不加）；isNumber：调用方都传 false，值总按文本加引号；
         /// isWhere：为 true 时片段以 " where " 开头（用于还没有 where 的 SQL），不加 lType 连接词。
         /// </summary>
         public static string UsSQLSearchJoin(string sField, string sValue, UsSQLCharOType oType,
@@ -48,14 +46,9 @@ namespace Us.Standard.UsTools
             {
                 sCond = sName + " in ('" + sValue + "')";
             }
-            else if (isNumber)
-            {
-                sCond = sName + " = " + (decimal.TryParse(sValue, System.Globalization.NumberStyles.Number,
-                    System.Globalization.CultureInfo.InvariantCulture, out decimal d) ? sValue.Trim() : "NULL");
-            }
             else
             {
-                sCond = sName + " = '" + sValue.Replace("'", "''") + "'";
+                sCond = sName + " = '" + sValue.Ext_SQLBadChar() + "'";
             }
             string sPrefix;
             if (isWhere)
@@ -65,10 +58,6 @@ namespace Us.Standard.UsTools
             else if (lType == UsSQLCharLType.And)
             {
                 sPrefix = " and ";
-            }
-            else if (lType == UsSQLCharLType.Or)
-            {
-                sPrefix = " or ";
             }
             else
             {

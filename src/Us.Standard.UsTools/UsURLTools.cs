@@ -40,7 +40,7 @@ namespace Us.Standard.UsTools
                 return false;
             }
             string sSaved = File.ReadAllText(sFile).Trim();
-            return sSaved != "" && sSaved == sKey;
+            return sSaved == sKey;
         }
     }
 }

@@ -47,10 +47,6 @@ namespace SqlSugar
 
     public class EntityInfo
     {
-        public Type Type { get; set; }
-
-        public string EntityName { get; set; }
-
         public string DbTableName { get; set; }
 
         public List<EntityColumnInfo> Columns { get; set; } = new List<EntityColumnInfo>();
@@ -78,25 +74,13 @@ namespace SqlSugar
         public bool IsPrimaryKey { get; set; }
 
         public bool IsIdentity { get; set; }
-
-        public string ColumnName { get; set; }
-
-        public bool IsIgnore { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public class SugarTable : Attribute
-    {
-        public SugarTable(string tableName) { TableName = tableName; }
-
-        public string TableName { get; set; }
     }
 
     public class SugarParameter
     {
         public SugarParameter(string name, object value)
         {
-            ParameterName = name.StartsWith("@") ? name : "@" + name;
+            ParameterName = "@" + name;
             Value = value;
         }
 
@@ -109,10 +93,6 @@ namespace SqlSugar
     public class DataFilterModel
     {
         public EntityColumnInfo EntityColumnInfo { get; set; }
-
-        public object EntityValue { get; set; }
-
-        public string PropertyName => EntityColumnInfo?.PropertyName;
 
         internal object NewValue { get; set; }
 
@@ -134,14 +114,10 @@ namespace SqlSugar
 
     public class DbColumnInfo
     {
-        public string TableName { get; set; }
-
         public string DbColumnName { get; set; }
-
-        public string DataType { get; set; }
     }
 
-    public class SqlSugarClient : IDisposable
+    public class SqlSugarClient
     {
         public SqlSugarClient(ConnectionConfig config)
         {
@@ -171,17 +147,17 @@ namespace SqlSugar
         }
 
         /// <summary>
-        /// Updates the row whose key column (SugarColumn IsPrimaryKey) matches the entity's; with
-        /// ignoreAllNullColumns, columns whose value is null keep what they hold.
+        /// Updates the row whose key column (SugarColumn IsPrimaryKey) matches the entity's; columns
+        /// whose value is null keep what they hold.
         /// </summary>
-        public int Updateable<T>(T entity, bool ignoreAllNullColumns = false) where T : class
+        public int Updateable<T>(T entity) where T : class
         {
             EntityInfo info = EntityMapper.Map(this, typeof(T));
             EntityColumnInfo key = info.Columns.FirstOrDefault(c => c.IsPrimarykey)
                 ?? throw new InvalidOperationException(typeof(T).Name + " has no primary key column");
             var values = info.Columns.Where(c => !c.IsIgnore && !c.IsPrimarykey)
                 .Select(c => new { c, v = ColumnValue(c, entity) })
-                .Where(x => !ignoreAllNullColumns || x.v != null).ToList();
+                .Where(x => x.v != null).ToList();
             var cols = values.Select(x => x.c).ToList();
             var pars = values.Select((x, i) => new SugarParameter("p" + i, x.v)).ToList();
             pars.Add(new SugarParameter("pkey", key.PropertyInfo.GetValue(entity)));
@@ -196,16 +172,12 @@ namespace SqlSugar
             object value = c.PropertyInfo.GetValue(entity);
             if (Aop.DataExecuting != null)
             {
-                var model = new DataFilterModel() { EntityColumnInfo = c, EntityValue = entity };
+                var model = new DataFilterModel() { EntityColumnInfo = c };
                 Aop.DataExecuting(value, model);
                 if (model.Changed)
                     value = model.NewValue;
             }
             return value;
-        }
-
-        public void Dispose()
-        {
         }
     }
 
@@ -274,16 +246,11 @@ namespace SqlSugar
             }
         }
 
-        internal static SugarParameter[] ToParameters(object parameters)
+        /// <summary>The properties of an anonymous object, as parameters.</summary>
+        private static SugarParameter[] ToParameters(object parameters)
         {
             if (parameters == null)
                 return new SugarParameter[0];
-            if (parameters is SugarParameter[] arr)
-                return arr;
-            if (parameters is IEnumerable<SugarParameter> list)
-                return list.ToArray();
-            if (parameters is IDictionary<string, object> dict)
-                return dict.Select(kv => new SugarParameter(kv.Key, kv.Value)).ToArray();
             return parameters.GetType().GetProperties()
                 .Select(p => new SugarParameter(p.Name, p.GetValue(parameters))).ToArray();
         }
@@ -298,15 +265,12 @@ namespace SqlSugar
             _client = client;
         }
 
-        /// <summary>The table's columns, read from the engine's catalogue through a query that returns no row.</summary>
-        public List<DbColumnInfo> GetColumnInfosByTableName(string tableName, bool isCache = true)
+        /// <summary>The table's columns, read through a query that returns no row (isCache: nothing is cached).</summary>
+        public List<DbColumnInfo> GetColumnInfosByTableName(string tableName, bool isCache)
         {
-            string sql = _client.CurrentConnectionConfig.DbType == DbType.SqlServer
-                ? "SELECT TOP 0 * FROM " + tableName
-                : "SELECT * FROM " + tableName + " WHERE 1=0";
-            DataTable dt = _client.Ado.GetDataTable(sql);
+            DataTable dt = _client.Ado.GetDataTable("SELECT * FROM " + tableName + " WHERE 1=0");
             return dt.Columns.Cast<DataColumn>()
-                .Select(c => new DbColumnInfo() { TableName = tableName, DbColumnName = c.ColumnName, DataType = c.DataType.Name })
+                .Select(c => new DbColumnInfo() { DbColumnName = c.ColumnName })
                 .ToList();
         }
     }
@@ -337,12 +301,7 @@ namespace SqlSugar
         public static EntityInfo Map(SqlSugarClient client, Type type)
         {
             ConfigureExternalServices services = client.CurrentConnectionConfig.ConfigureExternalServices;
-            var info = new EntityInfo()
-            {
-                Type = type,
-                EntityName = type.Name,
-                DbTableName = type.GetCustomAttribute<SugarTable>()?.TableName ?? type.Name,
-            };
+            var info = new EntityInfo() { DbTableName = type.Name };
             services?.EntityNameService?.Invoke(type, info);
             foreach (PropertyInfo p in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
@@ -351,8 +310,7 @@ namespace SqlSugar
                 {
                     PropertyInfo = p,
                     PropertyName = p.Name,
-                    DbColumnName = attr?.ColumnName ?? p.Name,
-                    IsIgnore = attr?.IsIgnore ?? false,
+                    DbColumnName = p.Name,
                     IsPrimarykey = attr?.IsPrimaryKey ?? false,
                     IsIdentity = attr?.IsIdentity ?? false,
                 };
@@ -405,7 +363,7 @@ namespace SqlSugar
                 case bool b:
                     return b ? "1" : "0";
                 case DateTime d:
-                    return "'" + d.ToString("yyyy-MM-dd HH:mm:ss.fff") + "'";
+                    return "'" + d.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture) + "'";
                 case string s:
                     return "'" + s.Replace("'", "''") + "'";
                 case IFormattable f when value.GetType().IsPrimitive || value is decimal:

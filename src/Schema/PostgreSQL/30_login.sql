@@ -3,6 +3,7 @@
 -- TB_UserInfo: login users, sIsMMU = '1' marks an MMU account (USSQL_KIOA.SQL_MMU_Login_Check);
 -- TB_SystemLog: operation log (DBLogTools; module and type are numbers as text);
 -- K_Role / K_Menu / K_Power: roles (D2_ID), menus (D1_ID, D2_URL) and which role may open which menu (UsKPowerTools).
+-- ippd_b_users_user: the user centre's password hash per user (KControlTools.GetLoginUserInfoPassWordViewBag).
 CREATE TABLE IF NOT EXISTS TB_UserInfo_Token (
     iID        serial       PRIMARY KEY,
     sToken     varchar(200) NOT NULL,
@@ -25,6 +26,11 @@ CREATE TABLE IF NOT EXISTS TB_UserInfo (
     sUserSex   varchar(10)  NOT NULL DEFAULT '',
     sUserTel   varchar(50)  NOT NULL DEFAULT '',
     sIsMMU     varchar(2)   NOT NULL DEFAULT '0'
+);
+
+CREATE TABLE IF NOT EXISTS ippd_b_users_user (
+    userid        varchar(100) NOT NULL PRIMARY KEY,
+    loginpassword varchar(100) NOT NULL DEFAULT ''
 );
 
 CREATE TABLE IF NOT EXISTS TB_SystemLog (
