@@ -29,6 +29,13 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
 
         public static string SqliteConn => "Data Source=" + _sqliteFile;
 
+        /// <summary>Before any test: the pooled ORM clients are made once, from the settings of their first use.</summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void PointSettingsAtTheTestDatabase()
+        {
+            UseSqlite();
+        }
+
         /// <summary>One SQLite database for the run (the pooled ORM clients keep their first connection string);
         /// the settings are pointed at it again on every call.</summary>
         public static string UseSqlite()
