@@ -24,7 +24,19 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             IDbTools pg = DBCacheTools.GetInstance();
             Assert.IsType<DBToolsNpgSql>(pg);
             Assert.Equal(UsDBType.PostgreSQL, pg.GetDBType());
+            // GetInstance_New builds a fresh accessor and leaves the cached one in place.
+            Assert.NotSame(pg, DBCacheTools.GetInstance_New());
+            Assert.Same(pg, DBCacheTools.GetInstance());
             TestDb.UseSqlite();
+        }
+
+        [Fact]
+        public void GetDBTypeName_GivesOneNameForTheJoinedEngineNames()
+        {
+            Assert.Equal("MsSqlServer", DBCacheTools.GetDBTypeName(UsDBType.MSSQL));
+            Assert.Equal("MySql", DBCacheTools.GetDBTypeName(UsDBType.MySQL));
+            Assert.Equal("SQLite", DBCacheTools.GetDBTypeName(UsDBType.Sqlite));
+            Assert.Equal("", DBCacheTools.GetDBTypeName(UsDBType.HG));
         }
     }
 }
