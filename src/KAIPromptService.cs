@@ -50,10 +50,8 @@ namespace Us.Core.FrameWork.ElmeLin
 
         public int SetConfig(string sKey, object entity)
         {
-            string sJson = Us.Core.FrameWork.UsTools.UsJSONTools.SerializeObject(entity);
-            // Strips the quotes a plain string gets when serialised, so text prompts are stored
-            // raw; objects stay JSON.
-            sJson = sJson.Trim('"');
+            // A plain string (a text prompt) is stored raw, as given; objects stay JSON.
+            string sJson = entity as string ?? Us.Core.FrameWork.UsTools.UsJSONTools.SerializeObject(entity);
 
 
             tb_ai_prompt cs = new tb_ai_prompt()

@@ -132,14 +132,11 @@ namespace Us.Core.FrameWork.ElmeLin
 
             mysqldatabase.db = new SqlSugarScope(cn, (dbn) =>
              {
-                 // Each run overwrites the last SQL and parameters on the shared export object, so
-                 // with a pooled client another request using the same slot can replace them
-                 // before they are read.
+                 // Each run stores its SQL and parameters in a new export object, so one that an
+                 // export key already holds keeps its statement when the pooled client runs more.
                  dbn.Aop.OnLogExecuting = (sql, pars) =>
                  {
-                     mysqldatabase.sql.DbType = DbType;
-                     mysqldatabase.sql.sql = sql;
-                     mysqldatabase.sql.pars = pars;
+                     mysqldatabase.sql = new KSqlSugarClient_Run_Export { DbType = DbType, sql = sql, pars = pars };
                  };
 
                  dbn.Aop.DataExecuting = (oldValue, entityInfo) =>

@@ -55,9 +55,8 @@ namespace Us.Core.FrameWork.ElmeLin
 
         public int SetConfig(string sKey, object entity)
         {
-            string sJson = Us.Core.FrameWork.UsTools.UsJSONTools.SerializeObject(entity);
-            // Strips the quotes around a serialised plain string so it is stored raw.
-            sJson = sJson.Trim('"');
+            // A plain string is stored raw, as given; any other value as its JSON.
+            string sJson = entity as string ?? Us.Core.FrameWork.UsTools.UsJSONTools.SerializeObject(entity);
 
 
             TB_SysRunAddConfig cs = new TB_SysRunAddConfig()

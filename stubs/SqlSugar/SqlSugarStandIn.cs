@@ -347,13 +347,13 @@ namespace SqlSugar
             // Longest names first, so that @p1 does not replace part of @p10.
             foreach (SugarParameter p in pars.OrderByDescending(p => p.ParameterName.Length))
             {
-                sql = Regex.Replace(sql, Regex.Escape(p.ParameterName) + @"(?!\w)", Literal(p.Value).Replace("$", "$$"),
+                sql = Regex.Replace(sql, Regex.Escape(p.ParameterName) + @"(?!\w)", Literal(p.Value, dbType).Replace("$", "$$"),
                     RegexOptions.IgnoreCase);
             }
             return sql;
         }
 
-        private static string Literal(object value)
+        private static string Literal(object value, DbType dbType)
         {
             switch (value)
             {
@@ -365,12 +365,20 @@ namespace SqlSugar
                 case DateTime d:
                     return "'" + d.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture) + "'";
                 case string s:
-                    return "'" + s.Replace("'", "''") + "'";
+                    return Quote(s, dbType);
                 case IFormattable f when value.GetType().IsPrimitive || value is decimal:
                     return f.ToString(null, System.Globalization.CultureInfo.InvariantCulture);
                 default:
-                    return "'" + value.ToString().Replace("'", "''") + "'";
+                    return Quote(value.ToString(), dbType);
             }
+        }
+
+        /// <summary>A text literal; MySQL and MariaDB also read a backslash as an escape, so it is doubled there.</summary>
+        private static string Quote(string s, DbType dbType)
+        {
+            if (dbType == DbType.MySql)
+                s = s.Replace("\\", "\\\\");
+            return "'" + s.Replace("'", "''") + "'";
         }
     }
 }

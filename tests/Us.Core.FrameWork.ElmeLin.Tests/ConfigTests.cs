@@ -60,9 +60,9 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             Item got = UsKSysConfigAddTools.GetConfig<Item>(key);
             Assert.Equal(("b", 2), (got.name, got.n));
 
-            Assert.Equal(0, UsKSysConfigAddTools.SetConfig("TCfg_Add_Text", "plain text"));
-            Assert.Equal("plain text", Scalar("select sSACValue from TB_SysRunAddConfig where sSACID='TCfg_Add_Text'"));
-            Assert.Equal("plain text", UsKSysConfigAddTools.GetConfigString("TCfg_Add_Text"));
+            Assert.Equal(0, UsKSysConfigAddTools.SetConfig("TCfg_Add_Text", "Line \"one\"\nLine two"));
+            Assert.Equal("Line \"one\"\nLine two", Scalar("select sSACValue from TB_SysRunAddConfig where sSACID='TCfg_Add_Text'"));
+            Assert.Equal("Line \"one\"\nLine two", UsKSysConfigAddTools.GetConfigString("TCfg_Add_Text"));
         }
 
         [Fact]
@@ -176,8 +176,8 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             Assert.Null(KAIPromptConfig.GetConfigString(key));
             Assert.Null(KAIPromptConfig.GetConfig<Item>(key));
 
-            Assert.Equal(0, KAIPromptConfig.SetConfig(key, "你是助手"));
-            Assert.Equal("通用|TCfg_Prompt_A|你是助手", Scalar("select prompttype||'|'||promptname||'|'||promptcontent from tb_ai_prompt where promptid='TCfg_Prompt_A'"));
+            Assert.Equal(0, KAIPromptConfig.SetConfig(key, "你是\"助手\"\n第二行"));
+            Assert.Equal("通用|TCfg_Prompt_A|你是\"助手\"\n第二行", Scalar("select prompttype||'|'||promptname||'|'||promptcontent from tb_ai_prompt where promptid='TCfg_Prompt_A'"));
             string id = Scalar("select id from tb_ai_prompt where promptid='TCfg_Prompt_A'");
 
             Assert.Equal(0, KAIPromptConfig.SetConfig("tcfg_prompt_a", new Item { name = "p", n = 7 }));

@@ -102,6 +102,14 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
                 _out.WriteLine("MariaDB: " + AccessorJobs(db, "int AUTO_INCREMENT PRIMARY KEY"));
                 _out.WriteLine("MariaDB auto IDs: " + AutoIDJobs(db, "TDB_MY"));
 
+                // The exported SQL reads a searched backslash and quote as MariaDB read the parameter.
+                KSqlSugarClient c = KSqlSugarClientTools.GetInstance_New(new KDBToolsPara() { dbType = UsDBType.MySql, ConnString = cs });
+                Assert.Equal(0, c.db.Ado.GetDataTable("SELECT sName FROM t_dbprobe WHERE sName = @n", new { n = "\\' or 1=1 -- " }).Rows.Count);
+                var page = new KSS_Page();
+                KSS_Basic_Tools.KSS_GetList_Opr(c, ref page);
+                DataTable dt = null;
+                Assert.Equal((0, 0), (db.ExecuteSQL(KSS_Basic_Tools.KSS_Export_GetSQL(page.apidata.msg), ref dt), dt.Rows.Count));
+
                 var bad = new DBExecProcSet() { ProcName = "sp_no_such" };
                 Assert.Equal(-1, db.ExecuteProc(ref bad));
                 Assert.NotEqual("", bad.errormsg);
@@ -186,6 +194,7 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             var page = new KSS_Page();
             KSS_Basic_Tools.KSS_GetList_Opr(c, ref page);
             Assert.Equal(32, page.apidata.msg.Length);
+            c.db.Ado.GetScalar("SELECT 1"); // a later statement on the same pooled client
             Assert.Equal("SELECT sName FROM TDbOrm WHERE sName = 'o''k' AND dDate > '2020-01-01 00:00:00.000'",
                 KSS_Basic_Tools.KSS_Export_GetSQL(page.apidata.msg));
         }
