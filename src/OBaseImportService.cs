@@ -454,12 +454,11 @@ namespace Us.Core.FrameWork.ElmeLin
                 UsImportSet_ImpIn FSet = InSetting.ImpSetting;
                 InSetting.ImpSettingRun.zFieldChina = UsExten.UsSplit(FSet.FieldChina);
                 InSetting.ImpSettingRun.zFieldEnglish = UsExten.UsSplit(FSet.FieldEnglish);
-                // A length mismatch sets -1 but the loop still runs; it would index past the
-                // English array if it is shorter.
                 if (!(InSetting.ImpSettingRun.zFieldChina.Length == InSetting.ImpSettingRun.zFieldEnglish.Length))
                 {
                     ar.result = -1;
                     ar.msg = KRF_Tools.OBasic_MismatchedFieldLength;
+                    return ar;
                 }
                 // FieldList is cleared first so repeated calls do not append duplicate mappings.
                 InSetting.ImpSettingRun.FieldList.Clear();

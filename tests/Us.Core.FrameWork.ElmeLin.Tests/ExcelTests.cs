@@ -66,7 +66,8 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
         [Fact]
         public void Export_WritesDataSheetLookupSheetNamedRangesAndDropdowns()
         {
-            var svc = Svc("DELETE FROM K_Dict WHERE K_DictType_OID IN ('xe1','9177'); INSERT INTO K_Dict VALUES ('9101','xe1','M'),('9102','xe1','F'),('9103','9177','Red'),('9104','9177','Blue'),('9105','9177','Green')");
+            var svc = Svc("DELETE FROM K_Dict WHERE K_DictType_OID IN ('xe1','9177'); INSERT INTO K_Dict VALUES ('9101','xe1','M'),('9102','xe1','F'),('9103','9177','Red'),('9104','9177','Blue'),('9105','9177','Green')",
+                "DELETE FROM K_Org; INSERT INTO K_Org VALUES (31),(32)");
             var set = new UsImportSet_Object
             {
                 ExpSetting = { FieldChina = "编号|性别|颜色|日期", FieldEnglish = "code|sex|color|d", sExcelWidthKey = "10,12,14,16", sShowName = "人员",
@@ -78,6 +79,7 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             n.list.Add(new Item { iColumn = 1, type = CK.Dict, ckey = Us_N_Export_Dict.DictData_ValueExt, ext = "xe1" });
             n.list.Add(new Item { iColumn = 2, type = CK.Dict, ckey = (Us_N_Export_Dict)9177 });
             n.list.Add(new Item { iColumn = 3, type = CK.Date });
+            n.list.Add(new Item { iColumn = 4, type = CK.Dict, key = Us_N_Export_Enum.W_N_ORG });
 
             APIResult ar = svc.UsExport_Interface(ref set, n);
 
@@ -91,9 +93,10 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             Assert.Equal(("@", "yyyy-MM-dd"), (sh.GetRow(1).GetCell(0).CellStyle.GetDataFormatString(), sh.GetRow(1).GetCell(3).CellStyle.GetDataFormatString()));
 
             Assert.True(wb.IsSheetHidden(wb.GetSheetIndex(dict)));
-            Assert.Equal(";W_N_DICT=xe1;W_N_DICT=9177;", Row(dict, 0));
+            Assert.Equal(";W_N_DICT=xe1;W_N_DICT=9177;;W_N_ORG", Row(dict, 0));
             Assert.Equal("F,M|Blue,Green,Red", string.Join("|", new[] { 1, 2 }.Select(c => string.Join(",", Enumerable.Range(1, c + 1).Select(r => dict.GetRow(r).GetCell(c)?.ToString()).OrderBy(s => s)))));
-            Assert.Equal(("dict!$B$2:$B$3", "dict!$C$2:$C$4"), (wb.GetName("n_1dict").RefersToFormula, wb.GetName("n_2dict").RefersToFormula));
+            Assert.Equal(("dict!$B$2:$B$3", "dict!$C$2:$C$4", "dict!$E$2:$E$3"), (wb.GetName("n_1dict").RefersToFormula, wb.GetName("n_2dict").RefersToFormula, wb.GetName("n_4dict").RefersToFormula));
+            Assert.Equal(("31", "32", "n_4dict"), (dict.GetRow(1).GetCell(4).ToString(), dict.GetRow(2).GetCell(4).ToString(), Rule(sh, 4).Formula1));
             Assert.Equal((ValidationType.LIST, "n_1dict", "n_2dict"), (Rule(sh, 1).GetValidationType(), Rule(sh, 1).Formula1, Rule(sh, 2).Formula1));
             Assert.Equal((OperatorType.EQUAL, "3"), (Rule(sh, 0).Operator, Rule(sh, 0).Formula1));
             Assert.Equal((ValidationType.TEXT_LENGTH, "10"), (Rule(sh, 3).GetValidationType(), Rule(sh, 3).Formula2));
@@ -232,6 +235,9 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             UsImportSet_Object badDict = Imp(dictSql: "select nothing from nowhere");
             Assert.Equal((-1, KRF_Tools.OBasic_CannotGetTranslateDataDictionary), R(svc.UsImport_TitleCToEName(ref one, ref badDict)));
             Assert.Equal("编号", one.Columns[0].ColumnName);
+            UsImportSet_Object extraCaption = Imp();
+            extraCaption.ImpSetting.FieldChina += "|备注";
+            Assert.Equal((-1, KRF_Tools.OBasic_MismatchedFieldLength), R(svc.UsImport_TitleCToEName(ref one, ref extraCaption)));
         }
     }
 }

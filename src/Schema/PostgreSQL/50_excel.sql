@@ -7,3 +7,12 @@ CREATE TABLE IF NOT EXISTS K_Dict (
     K_DictType_OID varchar(50)  NOT NULL,
     K_Value        varchar(200) NOT NULL
 );
+
+-- The other export dropdowns (W_N_EQUIP, W_N_FLOW, W_N_FLOW_STEP, W_N_FUNC, W_N_ORG, W_N_POSITION) list the oid
+-- of these tables; W_N_MENU and W_N_ROLE read K_Menu and K_Role (30_login.sql).
+CREATE TABLE IF NOT EXISTS K_Equip (oid serial PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS K_Flow (oid serial PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS K_Flow_Step (oid serial PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS K_Func (oid serial PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS K_Org (oid serial PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS K_Position (oid serial PRIMARY KEY);
