@@ -49,7 +49,7 @@ namespace Us.Core.FrameWork.ElmeLin
 
             if (isH5 == true)
             {
-                sTemp1 = "<a class=\"submit ah button-C-F mt-10\" href=\"{0}?pcode={1}&icon={2}&scname={3}\"><svg class=\"kialogo\">{2}</svg><span class=\"fmtxt20\">{3}登录</span></a>";
+                sTemp1 = "<a class=\"submit ah button-C-F mt-10\" href=\"{0}&pcode={1}&icon={2}&scname={3}\"><svg class=\"kialogo\">{2}</svg><span class=\"fmtxt20\">{3}登录</span></a>";
             }
 
             List<string> list6 = new List<string>();

@@ -10,7 +10,7 @@ namespace Us.Core.Resources
         {
             get
             {
-                return "SELECT sLoginID,sOID,sONAME,sRoleID,'' AS sToken,sUserEmail,sUserID,sUserName,sUserPIC,sUserSex,sUserTel"
+                return "SELECT sLoginID,sOID,sONAME,sRoleID,sToken,sUserEmail,sUserID,sUserName,sUserPIC,sUserSex,sUserTel"
                     + " FROM TB_UserInfo WHERE sLoginID='{0}' AND sIsMMU='1'";
             }
         }

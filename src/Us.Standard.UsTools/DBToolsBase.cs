@@ -164,8 +164,10 @@ namespace Us.Standard.UsTools
                     foreach (PropertyInfo m in Members(entity.GetType()))
                     {
                         object v = m.GetValue(entity);
-                        // An identity key is given by the database.
-                        if (v == null || IsIdentity(m) || !columns.TryGetValue(m.Name, out DbColumn col))
+                        // An identity key is given by the database, and so is the _pbl_id key while
+                        // pbl_isenable is false, as in the ORM's entity mapping.
+                        if (v == null || IsIdentity(m) || (m.Name == KPblTools._pbl_id && !KPblTools.pbl_isenable)
+                            || !columns.TryGetValue(m.Name, out DbColumn col))
                             continue;
                         names.Add(col.Name);
                         pars.Add(new KeyValuePair<string, object>("p" + pars.Count, ToColumnValue(v, col.Type)));

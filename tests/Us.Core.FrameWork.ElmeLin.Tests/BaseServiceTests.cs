@@ -66,7 +66,7 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
 
             APIResult h5 = KIOPSSoLoginTools.Login_GetLink(true, "");
             Assert.StartsWith("<p class=\"form-group\">\r\n<a class=\"submit ah button-C-F mt-10\" href=\"https://sso.test/login?app=1", h5.msg);
-            Assert.EndsWith("pcode=wecom&icon=i-wecom&scname=企业微信\">" +
+            Assert.EndsWith("/login?app=1&pcode=wecom&icon=i-wecom&scname=企业微信\">" +
                 "<svg class=\"kialogo\">i-wecom</svg><span class=\"fmtxt20\">企业微信登录</span></a></p>", h5.msg);
         }
 

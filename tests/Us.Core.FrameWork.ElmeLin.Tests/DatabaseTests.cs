@@ -22,6 +22,14 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
         public string iCount { get; set; }
     }
 
+    /// <summary>A host's row with a plain iID (no identity attribute).</summary>
+    public class t_dbplain
+    {
+        public int iID { get; set; }
+
+        public string sName { get; set; }
+    }
+
     /// <summary>Entity for the ORM clients: table TDbOrm, on PostgreSQL t_db_orm(s_name, d_date).</summary>
     public class TDbOrm
     {
@@ -52,6 +60,9 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             Assert.Equal(0, db.UpdateByEntity(new t_dbprobe { iID = id, sName = "b" }));
             Assert.Equal(0, db.UpdateByEntity(new t_dbprobe { sName = "b", iCount = "7" }, "sName"));
             Assert.Equal(-1, db.UpdateByEntity(new t_dbprobe { iID = "99", sName = "c" }));
+            // A plain iID is left to the database too, as the ORM mapping leaves it out.
+            Assert.Equal(0, db.ExecuteSQL("CREATE TABLE t_dbplain (iID " + idColumn + ", sName varchar(50))"));
+            Assert.Equal((0, 0), (db.AddByEntity(new t_dbplain { sName = "x" }), db.AddByEntity(new t_dbplain { sName = "y" })));
 
             DataTable dt = null;
             Assert.Equal(0, db.ExecuteSQL("SELECT iID, sName, iCount, sName AS SCKey, 1 AS iSEnable FROM t_dbprobe", ref dt));

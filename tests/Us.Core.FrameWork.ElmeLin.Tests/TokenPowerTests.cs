@@ -80,7 +80,7 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             try
             {
                 var dt = new DataTable();
-                DBCacheTools.GetInstance().ExecuteSQL("select u.*, '' as sToken from TB_UserInfo u where sUserID='ttok_plain'", ref dt);
+                DBCacheTools.GetInstance().ExecuteSQL("select * from TB_UserInfo where sUserID='ttok_plain'", ref dt);
                 TokenSSOUserInfo info = KTokenConfigTools.KIOP_GetLoginInfo(dt.Rows[0]);
                 Assert.Equal(("ttok_plain", "ttok_plain_l", "Plain", "r2"), (info.userid, info.loginid, info.username, info.roleid));
                 Assert.StartsWith("ttok_plainuuu", info.token);

@@ -25,6 +25,7 @@ CREATE TABLE IF NOT EXISTS TB_UserInfo (
     sUserPIC   varchar(500) NOT NULL DEFAULT '',
     sUserSex   varchar(10)  NOT NULL DEFAULT '',
     sUserTel   varchar(50)  NOT NULL DEFAULT '',
+    sToken     varchar(200) NOT NULL DEFAULT '',
     sIsMMU     varchar(2)   NOT NULL DEFAULT '0'
 );
 
