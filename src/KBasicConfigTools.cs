@@ -71,8 +71,13 @@ namespace Us.Core.FrameWork.ElmeLin
         /// <returns></returns>
         public static K_Web_Config_Basic_Setting KIOP_K_Web_Config_Basic_Setting_Config()
         {
-            // Unlike the basic config, a missing row here gives null and the next line throws.
             K_Web_Config_Basic_Setting xx = UsKSysConfigAddTools.GetConfig<K_Web_Config_Basic_Setting>(N_TFlow_Code.KSoft_SPKEY.K_Web_Config_Basic_Setting);
+
+            // As with the basic config, a missing settings row yields an object with defaults.
+            if (xx == null)
+            {
+                xx = new K_Web_Config_Basic_Setting();
+            }
 
             // Zero means unset and falls back to the standard cookie lifetime in hours.
             if (xx.page_login_token_hours == 0)

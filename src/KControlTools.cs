@@ -499,6 +499,7 @@ namespace Us.Core.FrameWork.ElmeLin
 			}
 			catch (Exception ee)
 			{
+				result.result = -1;
 				result.msg = result.msg + "\n" + ee.Message;
 			}
 			return result;
@@ -535,7 +536,7 @@ namespace Us.Core.FrameWork.ElmeLin
 			u.connection.Port = web_config.mqtt_server_port;
 			u.connection.PortHttps = web_config.mqtt_server_port_https;
 			u.connection.mqtt_server_run_type = web_config.mqtt_server_run_type;
-			u.connection.wsurl = "wss://" + u.connection.HostName + ":" + u.connection.Port;
+			u.connection.wsurl = "wss://" + u.connection.HostName + ":" + u.connection.PortHttps;
 			u.connection.wsurl_self = "ws://" + u.connection.HostName + ":" + u.connection.Port;
 			//注意数据为：http://127.0.0.1:8080
 			if (u.connection.mqtt_server_run_type == 1) {

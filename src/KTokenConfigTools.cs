@@ -84,9 +84,14 @@ namespace Us.Core.FrameWork.ElmeLin
         public static TokenSSOUserInfo Token_GetByTokenID(String TokenID)
         {
             Dictionary<String, TokenSSOUserInfo> TokenList = GetCache();
-            if (TokenList.ContainsKey(TokenID))
+            //键值为小写，与 Cache_Init 一致
+            TokenID = TokenID.ToLower();
+            lock (cacheLock)
             {
-                return TokenList[TokenID];
+                if (TokenList.ContainsKey(TokenID))
+                {
+                    return TokenList[TokenID];
+                }
             }
             return null;
         }
@@ -140,9 +145,9 @@ namespace Us.Core.FrameWork.ElmeLin
                 string[] strA = TokenIDList.Ext_Split(",");
                 foreach (string s in strA)
                 {
-                    if (TokenList.ContainsKey(s))
+                    if (TokenList.ContainsKey(s.ToLower()))
                     {
-                        TokenList.Remove(s);
+                        TokenList.Remove(s.ToLower());
                     }
                 }
                 cacheTools.SetCache(TokenList);
@@ -271,11 +276,11 @@ namespace Us.Core.FrameWork.ElmeLin
             lock (cacheLock)//GLOBAL锁，防止恶意登录
             {
                 //判断TOKEN字典中是否存在如果存在 就移除掉旧的 改为新
-                if (TokenList.ContainsKey(c.token))
+                if (TokenList.ContainsKey(c.token.ToLower()))
                 {
-                    TokenList.Remove(c.token);
+                    TokenList.Remove(c.token.ToLower());
                 }
-                TokenList.Add(c.token, c);
+                TokenList.Add(c.token.ToLower(), c);
             }
         }
 
@@ -425,8 +430,11 @@ namespace Us.Core.FrameWork.ElmeLin
                     LoginUserInfo = KTokenConfigTools.KIOP_GetLoginInfo(dtMMUUser.Rows[0], true);
 
                     //存储token到配置文件里面和 cookies配置
-                    KTokenConfigTools.KIOP_SetLoginCookies_Token(ref LoginUserInfo, 1);
-                    sMMUToken = LoginUserInfo.token;
+                    if (LoginUserInfo != null)
+                    {
+                        KTokenConfigTools.KIOP_SetLoginCookies_Token(ref LoginUserInfo, 1);
+                        sMMUToken = LoginUserInfo.token;
+                    }
                 }
             }
 

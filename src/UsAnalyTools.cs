@@ -38,7 +38,7 @@ namespace Us.Core.FrameWork.ElmeLin
             {
                 info.usegid = info.usegid.Trim().Trim("',".ToArray());
                 info.usegid = info.usegid.Replace("','", "|");
-                info.usegid = "'" + info.usegid.Replace("'", "''") + "'";
+                info.usegid = "'" + info.usegid.Replace("'", "''").Replace("|", "','") + "'";
             }
 
             string keyday = UsURLTools.UsGetURLParaCore("keyday", "",true);
@@ -58,7 +58,7 @@ namespace Us.Core.FrameWork.ElmeLin
                 {
                     string[] usarr = sday.Split("|".ToCharArray());
                     info.usdates = usarr[0].Trim();
-                    info.usdatee = usarr[1].Trim();
+                    info.usdatee = usarr[usarr.Length - 1].Trim();
                 }
             }
             return info;
@@ -92,10 +92,10 @@ namespace Us.Core.FrameWork.ElmeLin
             {
                 info.usegid = info.usegid.Trim().Trim("',".ToArray());
                 info.usegid = info.usegid.Replace("','", "|");
-                info.usegid = "'" + info.usegid.Replace("'", "''") + "'";
+                info.usegid = "'" + info.usegid.Replace("'", "''").Replace("|", "','") + "'";
             }
 
-            string keyday = UsURLTools.UsGetURLParaCore("keyday", "", true);
+            string keyday = UsKExten.Ext_SQLBadChar(UsURLTools.UsGetURLParaCore("keyday", "", true));
 
             keyday = keyday.Trim();
             if (!string.IsNullOrEmpty(keyday))
@@ -112,7 +112,7 @@ namespace Us.Core.FrameWork.ElmeLin
                 {
                     string[] usarr = sday.Split("|".ToCharArray());
                     info.usdates = UsKExten.Ext_SQLBadChar(usarr[0].Trim());
-                    info.usdatee = UsKExten.Ext_SQLBadChar(usarr[1].Trim());
+                    info.usdatee = UsKExten.Ext_SQLBadChar(usarr[usarr.Length - 1].Trim());
                 }
             }
             info.usdates = info.usdates.Trim().Replace("''", "").Trim();
@@ -374,7 +374,7 @@ namespace Us.Core.FrameWork.ElmeLin
             string EGIDAll = UsAnalyTools.UsEGIDALL;
             if (!string.IsNullOrEmpty(entity.usegid))
             {
-                if (entity.usegid != EGIDAll)
+                if (entity.usegid.Trim('\'') != EGIDAll)
                 {
                     usegid = "and " + Key + " in (" + entity.usegid + ")";
                 }

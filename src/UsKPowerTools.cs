@@ -179,8 +179,8 @@ namespace Us.Core.FrameWork.ElmeLin
                 {
                     dicKPower = KPower_FormData();
                 }
+                return dicKPower;
             }
-            return dicKPower;
         }
         /// <summary>
         /// 检查URL和角色是否有权限方法方法
@@ -198,7 +198,7 @@ namespace Us.Core.FrameWork.ElmeLin
 
             //特定检查
             var sURL_NoCheck = eweb.page_login_nocheckurl;
-            if (sURL_NoCheck.IndexOf(sURL) >= 0)
+            if (sURL_NoCheck.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Contains(sURL))
             {
                 return true;
             }

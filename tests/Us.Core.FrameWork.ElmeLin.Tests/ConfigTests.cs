@@ -119,8 +119,6 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
         public void BasicConfig_WebConfigsFillTheirDefaults()
         {
             TestDb.UseSqlite();
-            // The shipped settings row is there (read without a null check).
-            Assert.NotNull(KBasicConfigTools.KIOP_K_Web_Config_Basic_Setting_Config());
             JObject basicOrig = UsKSysConfigAddTools.GetConfig<JObject>(K.K_Web_Config_Basic);
             JObject settingOrig = UsKSysConfigAddTools.GetConfig<JObject>(K.K_Web_Config_Basic_Setting);
             try
@@ -132,6 +130,8 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
                 b = KBasicConfigTools.KIOP_K_Web_Config_Config();
                 Assert.Equal(("/l.png", null), (b.web_logo, b.web_kb_html));
 
+                Restore(K.K_Web_Config_Basic_Setting, null);
+                Assert.Equal(_BasicEntity.UsCookiesEffectiveHours, KBasicConfigTools.KIOP_K_Web_Config_Basic_Setting_Config().page_login_token_hours);
                 UsKSysConfigAddTools.SetConfig(K.K_Web_Config_Basic_Setting, new K_Web_Config_Basic_Setting { page_login_token_hours = 0 });
                 Assert.Equal(_BasicEntity.UsCookiesEffectiveHours, KBasicConfigTools.KIOP_K_Web_Config_Basic_Setting_Config().page_login_token_hours);
                 UsKSysConfigAddTools.SetConfig(K.K_Web_Config_Basic_Setting, new K_Web_Config_Basic_Setting { page_login_token_hours = 5 });

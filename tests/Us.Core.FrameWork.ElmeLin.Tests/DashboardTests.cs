@@ -58,7 +58,7 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
                 UsAnalyTools.Us_DashboardInfo_Get_Para);
             Assert.Equal(("2024-01-01", "", "'e''1'", "k''1", "n'1", "month"), (p.usdates, p.usdatee, p.usegid, p.keyid, p.keyname, p.ustype));
 
-            p = InRequest("keyday=2024-03-05&keydate=" + Q("2024-02-01|2024-02-03"), UsAnalyTools.Us_DashboardInfo_Get_Para);
+            p = InRequest("keyday=" + Q("2024-03-05'") + "&keydate=" + Q("2024-02-01|2024-02-03"), UsAnalyTools.Us_DashboardInfo_Get_Para);
             Assert.Equal(("2024-03-05", "2024-03-05", ""), (p.usdates, p.usdatee, p.usegid));
         }
 
@@ -157,6 +157,9 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             Assert.Equal("and EGID in ('a','b')", UsAnalyTools.Us_Dash_EGID_Combine(new Us_DashboardInfo_Para { usegid = "'a','b'" }));
             Assert.Equal("and sOrg in ('a')", UsAnalyTools.Us_Dash_EGID_Combine(new Us_DashboardInfo_Para { usegid = "'a'" }, "sOrg"));
             Assert.Equal("and EGID = '-1'", UsAnalyTools.Us_Dash_EGID_Combine(new Us_DashboardInfo_Para { usegid = "" }));
+            // From the request: a quoted list keeps its ids apart, and the all marker (quoted by the parse) filters nothing.
+            Assert.Equal("and EGID in ('a','b')", UsAnalyTools.Us_Dash_EGID_Combine(InRequest("usegid=" + Q("'a','b'"), UsAnalyTools.Us_DashboardInfo_Get_Para)));
+            Assert.Equal("", UsAnalyTools.Us_Dash_EGID_Combine(InRequest("usegid=" + UsAnalyTools.UsEGIDALL, UsAnalyTools.Us_DashboardInfo_Get_Para)));
         }
     }
 }

@@ -119,7 +119,7 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
                 Assert.Equal(0, UsKSysConfigAddTools.SetConfig(N_TFlow_Code.KSoft_SPKEY.K_Web_Config_Basic, web));
                 MQTTConfigItem u = KControlTools.KC_UserConnMqtt_Para();
                 Assert.Equal(("10.1.2.3", 8083, 8084, 0), (u.connection.HostName, u.connection.Port, u.connection.PortHttps, u.connection.mqtt_server_run_type));
-                Assert.Equal(("wss://10.1.2.3:8083", "ws://10.1.2.3:8083"), (u.connection.wsurl, u.connection.wsurl_self));
+                Assert.Equal(("wss://10.1.2.3:8084", "ws://10.1.2.3:8083"), (u.connection.wsurl, u.connection.wsurl_self));
                 Assert.Equal(("web_user", "web_pwd", "kiop_web_q"), (u.connection.UserName, u.connection.Password, u.mqtt_key.MQueuesName));
 
                 // run type 1: the browser uses host:port as given, without user and password

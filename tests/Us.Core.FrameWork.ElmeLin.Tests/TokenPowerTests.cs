@@ -45,6 +45,7 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             KTokenConfigTools.CacheInit();
             TokenSSOUserInfo live = Tok("ttok_u1", 1), old = Tok("ttok_u1", -1), other = Tok("ttok_u2", 1), third = Tok("ttok_u3", 1);
             Assert.Matches("^ttok_u1uuu[0-9a-f]{32}$", live.token);
+            third.token = third.token.ToUpper();
             foreach (var t in new[] { live, old, other, third }) KTokenConfigTools.Token_Add(t);
             Assert.Equal("4", Scalar("select count(*) from TB_UserInfo_Token where sUserID in ('ttok_u1','ttok_u2','ttok_u3')"));
 
@@ -55,6 +56,7 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
                 Assert.Equal((UsTokenState.OK, "ttok_u1", "ttok_role", "ttok_oid"), (u.tstate, u.userid, u.roleid, u.oid));
                 Assert.Equal(UsTokenState.Expired, KTokenConfigTools.Token_GetUserCheck(old.token).tstate);
                 Assert.Equal(UsTokenState.Fail, KTokenConfigTools.Token_GetUserCheck("ttok_u1uuunosuch").tstate);
+                Assert.Equal(UsTokenState.OK, KTokenConfigTools.Token_GetUserCheck(third.token).tstate);
                 KTokenConfigTools.CacheInit();
             }
 
@@ -63,6 +65,7 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             Assert.Equal("1", Scalar("select count(*) from TB_UserInfo_Token where sUserID='ttok_u1'"));
 
             KTokenConfigTools.Token_RemoveToken(live.token + "," + third.token);
+            Assert.Equal(UsTokenState.Fail, KTokenConfigTools.Token_GetUserCheck(third.token).tstate);
             KTokenConfigTools.Cache_User_Token_Remove("ttok_u2");
             foreach (var t in new[] { live, other, third })
                 Assert.Equal(UsTokenState.Fail, KTokenConfigTools.Token_GetUserCheck(t.token).tstate);
@@ -176,7 +179,7 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
                 + "insert into K_Menu(D1_ID,D1_Name,D2_URL) values ('ttok_m1','M1','/TTok/M1?x=1'),('ttok_m2','M2','/TTok/M2'),('ttok_m0','M0','');"
                 + "insert into K_Power(D1_ID,D2_ID) values ('ttok_m1','ttok_ra'),('ttok_m0','ttok_rb')");
             UsKPowerTools.KPower_ReloadData();
-            var web = new K_Web_Config_Basic { page_login_nocheckurl = "/Login,/TTok/M2" };
+            var web = new K_Web_Config_Basic { page_login_nocheckurl = "/Login,/TTok/M2,/TTok/M10" };
             Assert.True(UsKPowerTools.KPower_CheckURL("ttok_ra", "/TTok/M1?y=2", web));
             Assert.False(UsKPowerTools.KPower_CheckURL("ttok_rb", "/TTok/M1", web));
             Assert.True(UsKPowerTools.KPower_CheckURL("ttok_rb", "/TTok/M2", web));
