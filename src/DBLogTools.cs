@@ -89,7 +89,7 @@ namespace Us.Core.FrameWork.ElmeLin
             tb.sLogSQL = "";
             tb.sOID = sOID;
             tb.sUserID = sUserID;
-            int result = dbtools.AddByEntity(tb);
+            int result = dbtools?.AddByEntity(tb) ?? -1;
         }
 
         private static OprType ToOprType(object? entity)

@@ -78,8 +78,11 @@ namespace Us.Core.FrameWork.ElmeLin
             }
 
 
-            // The cache is updated even if the write returned a failure count.
-            KAIPromptCache.CacheUpdate(sKey, sJson);
+            // The cache is updated only when the write succeeded.
+            if (this.iReturn == 0)
+            {
+                KAIPromptCache.CacheUpdate(sKey, sJson);
+            }
 
 
             return this.iReturn;

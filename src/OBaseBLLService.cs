@@ -165,7 +165,7 @@ namespace Us.Core.FrameWork.ElmeLin
             }
             else 
             { 
-                sSQL = sSQL + " " + sIDList + " ";
+                sSQL = sSQL + " " + UsKExtenV5.Ext5_SQLBadChar(entity.key) + " in (" + sIDList + ") ";
 
             }
             string sReturn = res.ExecuteSQLScalar(sSQL);
@@ -193,11 +193,11 @@ namespace Us.Core.FrameWork.ElmeLin
        
         public APIResult DeleteByEntity(string sTableName, string sIDList, bool IsDelete, string sSQLAdd = "")
         {
-            _apiresult.result = 0;
+            _apiresult = new APIResult();
             sTableName = sTableName.ToLower();
             // 增加防止SQL 注入
             sIDList = UsSQLCharSearchBad.UsSQLSearchBadCharV2_In(sIDList);
-            sSQL = "delete * from " + sTableName + " where " + KPblTools._pbl_id + " in ( " + sIDList + " ) ";
+            sSQL = "delete from " + sTableName + " where " + KPblTools._pbl_id + " in ( " + sIDList + " ) ";
             if (IsDelete == true)
             {
                 sSQL = "delete from " + sTableName + " where " + KPblTools._pbl_id + " in ( " + sIDList + " ) ";

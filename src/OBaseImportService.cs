@@ -175,10 +175,8 @@ namespace Us.Core.FrameWork.ElmeLin
         {
             IsFind = false;
             string result = pCodName.Trim();
-            // The value itself becomes part of a column name "C__" + value that must equal '1', so
-            // the dictionary table needs one such flag column per code and the value is not
-            // quoted.
-            DataRow[] iRows = dTable.Select("CodeOf='" + pCodeOf.Replace("'", "''") + "' and C__" + pCodName + "='1'");
+            // The value is matched, quoted, against the dictionary table's C__ column.
+            DataRow[] iRows = dTable.Select("CodeOf='" + pCodeOf.Replace("'", "''") + "' and C__='" + pCodName.Replace("'", "''") + "'");
             if (iRows.Length != 0)
             {
                 // With one match the first row's CodeName is used; with several, an exact CodeName
@@ -245,8 +243,6 @@ namespace Us.Core.FrameWork.ElmeLin
                     r = InSetting.ImpSettingRun.dtRowIsExist.Select(OFilter);
                     if (r.Length != 0)
                     {
-                        // Composite keys yield only 0 or 1; IsCheckUpdateKey still gives 0 here,
-                        // unlike the single-key branch which gives 2.
                         ir = 1;
                     }
                     else
@@ -254,7 +250,7 @@ namespace Us.Core.FrameWork.ElmeLin
                         //如果不存在，原本只会插入，现在要判断是否要更新空值
                         if (InSetting.ImpSettingRun.IsCheckUpdateKey)
                         {
-                            ir = 0;
+                            ir = 2;
                         }
                     }
 
@@ -613,9 +609,10 @@ namespace Us.Core.FrameWork.ElmeLin
                                 }
                                 break;
                             case Us_N_Export_CKType.YYYY_MM_DD:
-                                // Unlike the other date cases, an empty value is still converted
-                                // here.
-                                Value = Value.Ext_ToDateTime().ToString("yyyy-MM-dd");
+                                if (!string.IsNullOrEmpty(Value))
+                                {
+                                    Value = Value.Ext_ToDateTime().ToString("yyyy-MM-dd");
+                                }
                                 break;
                             case Us_N_Export_CKType.YYYY_MM_DD_HH_mm_ss:
                                 if (!string.IsNullOrEmpty(Value))
@@ -624,14 +621,10 @@ namespace Us.Core.FrameWork.ElmeLin
                                 }
                                 break;
                             case Us_N_Export_CKType.Double:
-                                // Despite the Double case name this goes through Ext_ToInt, so any
-                                // fraction is dropped.
-                                Value = Value.Ext_ToInt().ToString();
+                                Value = Value.Ext_ToDouble().ToString();
                                 break;
                             case Us_N_Export_CKType.Money:
-                                // Single precision before formatting to two decimals may round
-                                // large amounts.
-                                Value = Value.Ext_ToSingle().ToString("0.00");
+                                Value = Value.Ext_ToDouble().ToString("0.00");
                                 break;
                             case Us_N_Export_CKType.Address_Attr:
                                 break;

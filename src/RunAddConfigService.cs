@@ -89,8 +89,11 @@ namespace Us.Core.FrameWork.ElmeLin
                 this.iReturn = this.res.UpdateByEntity(cs);
             }
 
-            // The cache is refreshed with the new text whatever the write returned.
-            RunAddConfigCache.CacheUpdate(sKey, sJson);
+            // The cache is refreshed with the new text only when the write succeeded.
+            if (this.iReturn == 0)
+            {
+                RunAddConfigCache.CacheUpdate(sKey, sJson);
+            }
             return this.iReturn;
         }
 

@@ -79,8 +79,8 @@ namespace Us.Core.FrameWork.ElmeLin
                 FileStream rfile = new FileStream(sTemplateFile, FileMode.Open, FileAccess.ReadWrite);
                 hssfworkbook = new XSSFWorkbook(rfile, false);
                 rfile.Close();
-                // GetSheet returns null when the template has no sheet with this name.
-                sheet = hssfworkbook.GetSheet(uExcel.sSheet);
+                // A template without a sheet of this name gets one.
+                sheet = hssfworkbook.GetSheet(uExcel.sSheet) ?? hssfworkbook.CreateSheet(uExcel.sSheet);
                 bTemplate = true;
             }
             else
@@ -432,12 +432,20 @@ namespace Us.Core.FrameWork.ElmeLin
                         {
 
                             case UsExcel_Column_Type.Unknowned://未知
+                                sheet.GetRow(iRowIndex).GetCell(j).SetCellValue(sValue);
+                                sheet.GetRow(iRowIndex).GetCell(j).CellStyle = cellStyle;
                                 break;
                             case UsExcel_Column_Type.Date://日期
+                                sheet.GetRow(iRowIndex).GetCell(j).SetCellValue(UsKExten.Ext_ToDateTime(sValue).ToString(UsDateToolsFormatStr.yyyy_MM_dd));
+                                sheet.GetRow(iRowIndex).GetCell(j).CellStyle = cellStyledate;
                                 break;
                             case UsExcel_Column_Type.Time://时间
+                                sheet.GetRow(iRowIndex).GetCell(j).SetCellValue(UsKExten.Ext_ToDateTime(sValue).ToString(UsDateToolsFormatStr.HH_mm_ss));
+                                sheet.GetRow(iRowIndex).GetCell(j).CellStyle = cellstyledatetime;
                                 break;
                             case UsExcel_Column_Type.DateTime://日期时间
+                                sheet.GetRow(iRowIndex).GetCell(j).SetCellValue(UsKExten.Ext_ToDateTime(sValue).ToString(UsDateToolsFormatStr.yyyy_MM_dd_HH_mm_ss));
+                                sheet.GetRow(iRowIndex).GetCell(j).CellStyle = cellstyledatetime;
                                 break;
                             case UsExcel_Column_Type.Int://整数
                                 sheet.GetRow(iRowIndex).GetCell(j).SetCellValue(base.ExtExcelToInt(sValue));

@@ -19,7 +19,7 @@ namespace Us.Core.FrameWork.ElmeLin
         public static string UsBLLDataCheck_SQLCheck(string sSearch)
         {
             string sSearchSQL = "";
-            if (!string.IsNullOrEmpty(sSearch))
+            if (!string.IsNullOrEmpty(sSearch) && sSearch.Trim().Length >= 2)
             {
                 sSearch = sSearch.Trim().Substring(2);
                 sSearchSQL = "  AND " + sSearch + " \r\n";

@@ -43,7 +43,7 @@ namespace Us.Core.Entity
         public string FieldEnglish { get; set; } = "";
         /// <summary>空字符转为 null</summary>
         public bool ExcelFieldSpaceToNull { get; set; }
-        /// <summary>字典表查询 SQL（列 CodeOf、CodeName 及 C__值 标记列）</summary>
+        /// <summary>字典表查询 SQL（列 CodeOf、CodeName 及要匹配的值 C__）</summary>
         public string DictionarySQL { get; set; }
         /// <summary>存在判断查询 SQL</summary>
         public string RowIsExistSQL { get; set; }

@@ -10,7 +10,7 @@ namespace Us.Core.FrameWork.Utils
         /// </summary>
         public object entity { get; set; }
         /// <summary>
-        /// ID 列表（逗号分隔），或 key 不是主键名时的条件
+        /// key 字段的值列表（逗号分隔）
         /// </summary>
         public string id { get; set; }
         /// <summary>

@@ -89,6 +89,9 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
 
             Assert.Equal(0, svc.DeleteByEntity("BST_Order", "3,4", true, "sName = 'c' and iID > 3").result);
             Assert.Equal("3", Ids(db));
+            Assert.Equal(-1, svc.DeleteByEntity_V5(new dto_entity_delete { entity = new bst_order(), id = "b,c", isdel = "0", key = "sName" }).result);
+            Assert.Equal(0, svc.DeleteByEntity("BST_Order", "3").result);
+            Assert.Equal("", Ids(db));
         }
 
         [Fact]

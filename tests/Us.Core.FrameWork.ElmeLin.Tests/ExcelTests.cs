@@ -59,8 +59,7 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
         };
 
         const string Dict = "DELETE FROM K_Dict WHERE K_DictType_OID='xi1'; INSERT INTO K_Dict VALUES ('9201','xi1','M'),('9202','xi1','F')";
-        const string DictSql = "select K_DictType_OID CodeOf, oid CodeName, case when K_Value='M' then '1' else '0' end C__M, " +
-            "case when K_Value='F' then '1' else '0' end C__F, '0' C__X from K_Dict where K_DictType_OID='xi1'";
+        const string DictSql = "select K_DictType_OID CodeOf, oid CodeName, K_Value C__ from K_Dict where K_DictType_OID='xi1'";
         static List<UsImport_FieldTranslate> Sex(bool split = false) => new List<UsImport_FieldTranslate> { new UsImport_FieldTranslate { ChinaKey = "sex_name", EnglishKey = "sex", DictionaryKey = "xi1", IsSplitDict = split } };
 
         [Fact]
@@ -138,6 +137,14 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             using var wb = Open(x.sSavePath);
             ISheet sh = wb.GetSheetAt(0);
             Assert.Equal("5;1.50;08:09:10;0012;42", Row(sh, 1)); // numbers guessed, text kept
+            // A template without the data sheet gets it added.
+            string tpl = UsKMapPath.UsPath("./Excel/ExcelExportTemplate.xlsx");
+            Directory.CreateDirectory(Path.GetDirectoryName(tpl));
+            using (var t = new XSSFWorkbook()) { t.CreateSheet("cover"); using var fs = File.Create(tpl); t.Write(fs); }
+            try { Assert.Equal(0, new UsExcelCore().UsExcelDataTablenExport(ref x, n)); }
+            finally { File.Delete(tpl); }
+            using var wb2 = Open(x.sSavePath);
+            Assert.Equal("5;1.50;08:09:10;0012;42", Row(wb2.GetSheetAt(1), 1));
             // ValidationType INTEGER = 1, DECIMAL = 2, TIME = 5, TEXT_LENGTH = 6
             Assert.Equal("1 -2147483648 2147483647|2 -3.4028235E+38 3.4028235E+37|5 0:0:0 23:59:59|6 2 20",
                 string.Join("|", Enumerable.Range(0, 4).Select(i => $"{Rule(sh, i).GetValidationType()} {Rule(sh, i).Formula1} {Rule(sh, i).Formula2}")));
@@ -176,13 +183,13 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
         public void Import_DataCheck_FormatsEachCheckedColumn()
         {
             var svc = Svc();
-            DataTable dt = Table("ym;ymd;full;dbl;money;y", "2024-03-05 10:20:30;2024-03-05 10:20:30;2024/3/5 10:20:30;12.7;1234.5;2024", ";2024-12-31;;abc;;");
+            DataTable dt = Table("ym;ymd;full;dbl;money;y", "2024-03-05 10:20:30;2024-03-05 10:20:30;2024/3/5 10:20:30;12.7;12345678.91;2024", ";;;abc;;");
             var keys = new[] { ("ym", CK.YYYY_MM), ("ymd", CK.YYYY_MM_DD), ("full", CK.YYYY_MM_DD_HH_mm_ss),
                 ("dbl", CK.Double), ("money", CK.Money), ("y", CK.YYYY), ("absent", CK.Money) }
                 .Select(k => new Us_N_Export_DBCheckType { rname = k.Item1, ctype = k.Item2 }).ToList();
 
             Assert.Equal(0, svc.UsImport_DataCheck(ref dt, keys).result);
-            Assert.Equal("2024-03;2024-03-05;2024-03-05 10:20:30;12;1234.50;2024|;2024-12-31;;0;0.00;", Rows(dt));
+            Assert.Equal("2024-03;2024-03-05;2024-03-05 10:20:30;12.7;12345678.91;2024|;;;0;0.00;", Rows(dt));
         }
 
         [Fact]
@@ -199,7 +206,7 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             }
             Assert.Equal("1,1,0,", Flags("code", false));
             Assert.Equal("1,1,2,", Flags("code", true)); // unknown key: update to null; empty key: not flagged
-            Assert.Equal("1,0,0,0", Flags("code|name", true));
+            Assert.Equal("1,2,2,2", Flags("code|name", true));
             Assert.Equal("-1" + KRF_Tools.OBasic_NoTableFields, Flags("code|oid", false));
 
             (UsImport_DataType, string, int, string) Check(string main, string where, bool upd = false)

@@ -169,6 +169,12 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
                 ("noid", "3|0|AID=<br>"), ("noidprop", "3|1|Name=n<br>"), ("null", "3|0|"), ("del", "2|3|sAID=7<br>"), ("text", "2|4|free text") })
                 Assert.Equal(want + "|ttok_lo|ttok_lu", Row(t));
             Assert.Equal("2|4|by id||ttok_u9", Row("user"));
+
+            // A database type the accessor factory does not build: the log is not written, the caller goes on.
+            TestDb.WriteSettings("0", "ConnString_Sqlite", TestDb.SqliteConn);
+            try { DBLogTools.Log((FuncMVC)2, OprType.Login, "ttok_log_nodb", "x", "u"); }
+            finally { UseSqlite(); }
+            Assert.Null(Scalar("select 1 from TB_SystemLog where sLogTitle='ttok_log_nodb'"));
         }
 
         [Fact]
