@@ -21,11 +21,14 @@ namespace Us.Core.FrameWork.ElmeLin
         {
             // Fast path without locking once the client exists.
             if (mqtt_Obj != null) { return mqtt_Obj; }
-            // The field is not checked again inside the lock, so two threads passing the outer
-            // check each build and start a client in turn.
+            // Checked again inside the lock, so only the first of two threads passing the outer
+            // check builds and starts a client.
             lock (obj_lock)
             {
-                mqtt_Obj = getObj();
+                if (mqtt_Obj == null)
+                {
+                    mqtt_Obj = getObj();
+                }
 
                 return mqtt_Obj;
             }
@@ -82,9 +85,11 @@ namespace Us.Core.FrameWork.ElmeLin
             item.mqtt_key.TopicList = ss;
             mqttObj = item;
 
-            mqtt_Obj = new KMQTTTools();
+            // Kept in the field by GetInstance only once started, so the fast path never returns
+            // a client that is still starting.
+            KMQTTTools client = new KMQTTTools();
 
-            var result = mqtt_Obj.Start(item);
+            var result = client.Start(item);
 
             // A failed start is not logged here and the client is still returned and kept.
             if (result.result == 0)
@@ -93,7 +98,7 @@ namespace Us.Core.FrameWork.ElmeLin
             }
 
 
-            return mqtt_Obj;
+            return client;
         }
 
         /// <summary>

@@ -100,7 +100,7 @@ namespace Us.Core.FrameWork.ElmeLin
                 smstype = usSMSType
             };
             //是IM 转为IM
-            var config = _Smsserver._config;
+            var config = GetInstance()._config;
             APIResult c1;
             if (config.servertype == Us_Core_SMS_ServerType.Server_22_SMS)
             {

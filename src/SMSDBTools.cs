@@ -8,7 +8,6 @@ namespace Us.Core.FrameWork.ElmeLin
 {
     public class SMSDBTools
     {
-        static APIResult c = new APIResult();
         //基础代码服务
         static IDbTools _c = DBCacheTools.GetInstance();
 
@@ -19,6 +18,7 @@ namespace Us.Core.FrameWork.ElmeLin
         /// <returns></returns>
         public static APIResult UsK_SMS_UserTelCheck(string UserTel)
         {
+            var c = new APIResult();
             c.result = 0;
             if (string.IsNullOrEmpty(UserTel) || UserTel.Length != 11)
             {
@@ -29,7 +29,6 @@ namespace Us.Core.FrameWork.ElmeLin
 
             return c;
         }
-        static string strCmd = "";
         /// <summary>
         /// 检查对应手机号是否次数已满
         /// </summary>
@@ -39,7 +38,7 @@ namespace Us.Core.FrameWork.ElmeLin
         {
             var k = new APIResult();
             k.result = 0;
-            strCmd = ysgovvwmNO5R8wL1PP3.WIOBajw0l0jIrL2C18r.k26cecZwC6(~-452502665 ^ 452494994);
+            string strCmd = ysgovvwmNO5R8wL1PP3.WIOBajw0l0jIrL2C18r.k26cecZwC6(~-452502665 ^ 452494994);
             strCmd = string.Format(strCmd, UsSQLCharSearchBad.UsSQLSearchBadCharV2(UserTel), UsKDateTools.UsToolsGetDateNow(0, Standard.UsTools.UsDateToolsFormat.UsYmd));
             var iSendCount = _c.ExecuteSQLScalar(strCmd);
             if (!(iMaxCount > iSendCount.Ext_ToInt()))
@@ -65,6 +64,7 @@ namespace Us.Core.FrameWork.ElmeLin
                 sSmsCode = SMSCode,
                 sUserTel = UserTel
             };
+            var c = new APIResult();
             c.result = _c.AddByEntity(mo);
             if (c.result != 0)
             {
@@ -83,7 +83,7 @@ namespace Us.Core.FrameWork.ElmeLin
         {
             var k = new APIResult();
             bool b = false;
-            strCmd = ysgovvwmNO5R8wL1PP3.WIOBajw0l0jIrL2C18r.k26cecZwC6(~-1741890173 ^ 1741881726);
+            string strCmd = ysgovvwmNO5R8wL1PP3.WIOBajw0l0jIrL2C18r.k26cecZwC6(~-1741890173 ^ 1741881726);
             strCmd = string.Format(strCmd, UsSQLCharSearchBad.UsSQLSearchBadCharV2(UserTel), UsSQLCharSearchBad.UsSQLSearchBadCharV2(sSMSCode));
             var da = new DataTable();
             _c.ExecuteSQL(strCmd, ref da);

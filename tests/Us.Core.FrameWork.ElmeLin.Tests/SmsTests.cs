@@ -139,9 +139,9 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
             {
                 KBasicConfigTools.Us_Core_SMS_Set_Config_Save(new Us_Core_SMS_Set { smsparacode = "TPL_CODE" });
                 SMSCacheTools.DisposeInstance();
-                var sms = SMSCacheTools.GetInstance();
-
+                // The first send after a dispose makes the provider itself.
                 APIResult r = SMSCacheTools.UsK_SendMsg_Code("13800000002", UsSMSType.Code, "4321");
+                var sms = SMSCacheTools.GetInstance();
                 Assert.Equal(0, r.result);
                 Us_Core_SMS_Send_V2 s = Assert.Single(sms.SentList);
                 Assert.Equal(("13800000002", UsSMSType.Code, "TPL_CODE", "{\"code\":\"4321\"}"), (s.phone, s.smstype, s.smstemplatecode, s.smspara));
@@ -182,7 +182,9 @@ namespace Us.Core.FrameWork.ElmeLin.Tests
         public void UserTelCheck_WantsElevenCharacters()
         {
             TestDb.UseSqlite();
+            APIResult bad = SMSDBTools.UsK_SMS_UserTelCheck("1380000000");
             Assert.Equal(0, SMSDBTools.UsK_SMS_UserTelCheck("13800000000").result);
+            Assert.Equal(-1, bad.result); // each call has its own result
             foreach (string tel in new[] { "1380000000", "138000000001", "", null })
             {
                 APIResult r = SMSDBTools.UsK_SMS_UserTelCheck(tel);
