@@ -145,9 +145,10 @@ namespace Us.Core.FrameWork.ElmeLin
                 string[] strA = TokenIDList.Ext_Split(",");
                 foreach (string s in strA)
                 {
-                    if (TokenList.ContainsKey(s.ToLower()))
+                    string sTokenKey = s.ToLower();
+                    if (TokenList.ContainsKey(sTokenKey))
                     {
-                        TokenList.Remove(s.ToLower());
+                        TokenList.Remove(sTokenKey);
                     }
                 }
                 cacheTools.SetCache(TokenList);
@@ -272,15 +273,17 @@ namespace Us.Core.FrameWork.ElmeLin
         {
 
             Dictionary<String, TokenSSOUserInfo> TokenList = GetCache();
+            //键值为小写，与 Cache_Init 一致
+            string sTokenKey = c.token.ToLower();
 
             lock (cacheLock)//GLOBAL锁，防止恶意登录
             {
                 //判断TOKEN字典中是否存在如果存在 就移除掉旧的 改为新
-                if (TokenList.ContainsKey(c.token.ToLower()))
+                if (TokenList.ContainsKey(sTokenKey))
                 {
-                    TokenList.Remove(c.token.ToLower());
+                    TokenList.Remove(sTokenKey);
                 }
-                TokenList.Add(c.token.ToLower(), c);
+                TokenList.Add(sTokenKey, c);
             }
         }
 
